@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using ValriVik.ClusterResource;
+
+unsafe class ResourceHostService : IResourceHostService
+{
+    /// <summary>
+    /// Initialize the internal event log
+    /// </summary>
+    /// <param name="hResourceHandleIn">Handle to resource</param>
+    public ResourceHostService(void* hResourceHandleIn, string resName, string resTypeName)
+    {
+        Exception e = null;
+        string singleLogName = null;
+
+        _hResourceHandle = hResourceHandleIn;
+        _ResourceName = resName;
+        _ResourceTypeName = resTypeName;
+
+        try
+        {
+            // An event source can be registered to only one log; if the resource type name is
+            // already a source under another log, it is removed so it can be recreated under the
+            // site-recovery log.
+            singleLogName = EventLog.LogNameFromSourceName(resTypeName, ".");
+            if (!String.IsNullOrEmpty(singleLogName) && singleLogName != CLUSTER_LOG_NAME)
+            {
+                EventLog.DeleteEventSource(resTypeName);
+            }
+
+            // Runs after the delete so a source just removed, or never registered, is created
+            // under CLUSTER_LOG_NAME.
+            if (!EventLog.SourceExists(resTypeName))
+            {
+                EventLog.CreateEventSource(resTypeName, CLUSTER_LOG_NAME);
+            }
+
+            _EventLog = new EventLog(CLUSTER_LOG_NAME, ".", resTypeName);
+        }
+
+        catch (Exception ex)
+        {
+            e = ex;
+
+            Trace.WriteLine("Unable to create event source: " + CLUSTER_LOG_NAME + " - " + resTypeName);
+            Trace.WriteLine("Exception " + e.ToString());
+        }
+    }
+
+    /// <summary>
+    /// Central log function for all logging within the host and managed
+    /// resource.  Using clr build in logging methods should be avoided.
+    /// </summary>
+    /// <param name="hResourceHandleIn">Handle to resource</param>
+    /// <param name="level">Logging Level</param>
+    /// <param name="logFormat">Logging format</param>
+    /// <param name="args">Logging arguments</param>
+    public static void Log(void* hResourceHandleIn, ResourceLogLevel level, string logFormat, params object[] args)
+    {
+        string outputString = null;
+        // Throws FormatException when the placeholders in logFormat exceed the supplied args.
+        outputString = String.Format(logFormat, args);
+        Trace.WriteLine(outputString);
+        // The same text goes to the trace output and the cluster log for this resource handle.
+        Module1.WriteToClusterLog(hResourceHandleIn, level, outputString);       
+    }
+
+    void* _hResourceHandle;
+    string _ResourceName;
+    string _ResourceTypeName;
+    EventLog _EventLog;
+    static string CLUSTER_LOG_NAME = "OnCommand Site Recovery";
+}
