@@ -38,13 +38,13 @@ namespace ValriVik.ClusterResource
         ConnectionType GetConnectionType();
 
         IAggregateApi Aggregate { get; }
-        IVolumeApi Volume { get; }
-        ISnapshotApi Snapshot { get; }
-        ISnapMirrorApi SnapMirror { get; }
-        ILunApi Lun { get; }
+        Zapi.IVolumeApi Volume { get; }
+        Zapi.ISnapshotApi Snapshot { get; }
+        Zapi.ISnapMirrorApi SnapMirror { get; }
+        Zapi.ILunApi Lun { get; }
         IIGroupApi IGroup { get; }
-        ISystemApi System { get; }
-        IUseradminApi Useradmin { get; }
+        Zapi.ISystemApi System { get; }
+        Zapi.IUseradminApi Useradmin { get; }
         ILicenseApi License { get;  }
         IEmsApi Ems { get; }
         /// <summary>

@@ -37,7 +37,7 @@ namespace ValriVik.ClusterResource.Cmdlets
 
             // Lazy query: patterns are rebuilt for each controller tested, and the list is empty
             // if nothing matches.
-            var patterns = from n in Names select new System.Management.Automation.WildcardPattern(n);
+            var patterns = from n in Names select new System.Management.Automation.WildcardPattern(n, WildcardOptions.IgnoreCase);
 
             var ocsrControllers = from c 
                                   in config.Controllers

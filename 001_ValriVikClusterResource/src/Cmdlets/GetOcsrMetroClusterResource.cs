@@ -48,7 +48,7 @@ namespace ValriVik.ClusterResource.Cmdlets
             if (Names != null)
             {
                 // Patterns are materialised once so they are not rebuilt per resource.
-                var wildCards = (from n in Names select new WildcardPattern(n)).ToList();
+                var wildCards = (from n in Names select new WildcardPattern(n, WildcardOptions.IgnoreCase)).ToList();
                 resourceList = (from r in resourceList
                                 where wildCards.Any(wc => wc.IsMatch(r.Name))
                                 select r).ToList();

@@ -37,7 +37,7 @@ namespace ValriVik.ClusterResource.Cmdlets
                 Names = new[] { "*" };
             }
 
-            var patterns = from n in Names select new System.Management.Automation.WildcardPattern(n);
+            var patterns = from n in Names select new System.Management.Automation.WildcardPattern(n, WildcardOptions.IgnoreCase);
 
 
             // Lazy query; patterns are rebuilt per site, and no match yields empty output with no

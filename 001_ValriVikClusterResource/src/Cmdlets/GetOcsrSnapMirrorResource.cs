@@ -53,7 +53,7 @@ namespace ValriVik.ClusterResource.Cmdlets
             if (Names != null)
             {
                 // Built once so the wildcard list is reused for every resource.
-                var wildCards = (from n in Names select new WildcardPattern(n)).ToList();
+                var wildCards = (from n in Names select new WildcardPattern(n, WildcardOptions.IgnoreCase)).ToList();
                 resourceList = (from r in resourceList
                                 where wildCards.Any(wc => wc.IsMatch(r.Name))
                                 select r).ToList();

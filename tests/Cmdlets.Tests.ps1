@@ -1,0 +1,156 @@
+# Cmdlet tests: imports the built module into pwsh and runs each cmdlet against the stand-in cluster
+# (and the stand-in controllers where a cmdlet talks to storage). Prints "N passed, N failed".
+param(
+    [string]$Module = "$PSScriptRoot/../001_ValriVikClusterResource/src/Cmdlets/bin/Debug/net48/ValriVik.ClusterResource.Cmdlets.psd1"
+)
+$ErrorActionPreference = 'Stop'
+Import-Module $Module
+$seed = "$PSScriptRoot/../stubs/cluster-seed.xml"
+$env:OCSR_CLUSTER_STATE = Join-Path ([IO.Path]::GetTempPath()) "ocsr-cmdlet-tests-$PID.xml"
+$script:passed = 0
+$script:failed = 0
+
+function Reset-Cluster
+{
+    (Get-Content -Raw $seed).Replace('@HOST@', [Environment]::MachineName) | Set-Content $env:OCSR_CLUSTER_STATE
+}
+
+function Test([string]$Name, [scriptblock]$Body)
+{
+    Reset-Cluster
+    try
+    {
+        & $Body
+        $script:passed++
+        Write-Host "PASS $Name"
+    }
+    catch
+    {
+        $script:failed++
+        Write-Host "FAIL $Name : $_"
+    }
+}
+
+function Assert($Condition, [string]$Message)
+{
+    if (-not $Condition) { throw $Message }
+}
+
+function Assert-Throws([scriptblock]$Body, [string]$Pattern)
+{
+    try { & $Body } catch { Assert ($_.Exception.Message -match $Pattern) "wrong error: $($_.Exception.Message)"; return }
+    throw "no error, expected '$Pattern'"
+}
+
+function New-Credential([string]$User, [string]$Password)
+{
+    New-Object PSCredential($User, (ConvertTo-SecureString $Password -AsPlainText -Force))
+}
+
+# --- sites ---------------------------------------------------------------------------------------
+
+Test 'Add-OcsrSite adds a site that Get-OcsrSite lists' {
+    $added = Add-OcsrSite A
+    Assert ($added.Name -eq 'A') 'Add-OcsrSite output'
+    $site = Get-OcsrSite A
+    Assert ($site.Name -eq 'A' -and $site.HostNodes.Count -eq 0 -and $site.Controllers.Count -eq 0) 'site not listed'
+}
+
+Test 'Site names are unique and looked up without regard to case' {
+    Add-OcsrSite Alpha | Out-Null
+    Add-OcsrSite Beta | Out-Null
+    Assert-Throws { Add-OcsrSite ' ALPHA ' } 'already exists'
+    Assert ((Get-OcsrSite).Count -eq 2) 'Get-OcsrSite without names lists all'
+    Assert ((Get-OcsrSite al*).Name -eq 'Alpha') 'wildcard ignores case'
+    Assert ($null -eq (Get-OcsrSite Gamma)) 'unknown site gives no output'
+}
+
+Test 'Remove-OcsrSite deletes a site and reports an unknown one' {
+    Add-OcsrSite A | Out-Null
+    Remove-OcsrSite a -Confirm:$false
+    Assert ($null -eq (Get-OcsrSite A)) 'site still there'
+    Remove-OcsrSite A -ErrorVariable err -ErrorAction SilentlyContinue
+    Assert ($err[0].FullyQualifiedErrorId -like 'SiteNotFound*') 'no SiteNotFound error'
+}
+
+Test 'Move-OcsrHostNode moves a node from one site to another' {
+    Add-OcsrSite A | Out-Null
+    Add-OcsrSite B | Out-Null
+    Move-OcsrHostNode node-b A -Confirm:$false
+    Move-OcsrHostNode node-b b -Confirm:$false
+    Assert ((Get-OcsrSite A).HostNodes.Count -eq 0) 'node left in old site'
+    Assert ((Get-OcsrSite B).HostNodes -contains 'node-b') 'node not in new site'
+    Move-OcsrHostNode node-b C -ErrorVariable err -ErrorAction SilentlyContinue
+    Assert ($err[0].FullyQualifiedErrorId -like 'SiteNotFound*') 'no SiteNotFound error'
+}
+
+# --- controllers ---------------------------------------------------------------------------------
+
+Test 'Add-OcsrController stores a controller that Get-OcsrController shows' {
+    Add-OcsrController c1 -ManagementAddress 127.0.0.2 -Credential (New-Credential ocsr 'Secret-1') -ManagementProtocol HTTPS -Partner c2 | Out-Null
+    $c = Get-OcsrController c1
+    Assert ($c.ManagementAddress -eq '127.0.0.2' -and $c.Partner -eq 'c2' -and "$($c.ManagementProtocol)" -eq 'HTTPS') 'values'
+    Assert ($c.Credential.UserName -eq 'ocsr' -and $c.Credential.GetNetworkCredential().Password -eq 'Secret-1') 'credential'
+    Assert (-not (Select-String -Quiet -SimpleMatch 'Secret-1' $env:OCSR_CLUSTER_STATE)) 'password stored in clear text'
+}
+
+Test 'Controller names are unique and looked up without regard to case' {
+    Add-OcsrController ctrlA -ManagementAddress 127.0.0.2 | Out-Null
+    Assert-Throws { Add-OcsrController ' CTRLA' } 'already exists'
+    Assert ((Get-OcsrController CTRL*).Name -eq 'ctrlA') 'wildcard ignores case'
+    Assert ($null -eq (Get-OcsrController nothere)) 'unknown controller gives no output'
+}
+
+Test 'Set-OcsrController changes a controller and reports an unknown one' {
+    Add-OcsrController c1 -ManagementAddress 127.0.0.2 -ManagementProtocol HTTPS | Out-Null
+    $out = Set-OcsrController C1 -ManagementAddress 127.0.0.3 -ManagementProtocol HTTP -Credential (New-Credential root 'pw2')
+    Assert ($out.ManagementAddress -eq '127.0.0.3') 'Set-OcsrController output'
+    $c = Get-OcsrController c1
+    Assert ($c.ManagementAddress -eq '127.0.0.3' -and "$($c.ManagementProtocol)" -eq 'HTTP' -and $c.Credential.UserName -eq 'root') 'not saved'
+    Set-OcsrController c9 -ManagementAddress x -ErrorVariable err -ErrorAction SilentlyContinue
+    Assert ($err[0].FullyQualifiedErrorId -like 'ControllerNotFound*') 'no ControllerNotFound error'
+}
+
+Test 'Move-OcsrController moves a controller between sites and checks both names' {
+    Add-OcsrSite A | Out-Null
+    Add-OcsrSite B | Out-Null
+    Add-OcsrController c1 | Out-Null
+    Move-OcsrController c1 A -Confirm:$false
+    Move-OcsrController C1 B -Confirm:$false
+    Assert ((Get-OcsrSite A).Controllers.Count -eq 0 -and (Get-OcsrSite B).Controllers -contains 'c1') 'not moved'
+    Move-OcsrController c7 A -ErrorVariable err -ErrorAction SilentlyContinue
+    Assert ($err[0].FullyQualifiedErrorId -like 'ControllerNotFound*') 'no ControllerNotFound error'
+    Move-OcsrController c1 Z -ErrorVariable err2 -ErrorAction SilentlyContinue
+    Assert ($err2[0].FullyQualifiedErrorId -like 'SiteNotFound*') 'no SiteNotFound error'
+}
+
+Test 'Remove-OcsrController deletes a controller and takes it out of its site' {
+    Add-OcsrSite A | Out-Null
+    Add-OcsrController c1 | Out-Null
+    Move-OcsrController c1 A -Confirm:$false
+    Remove-OcsrController C1 -Confirm:$false
+    Assert ($null -eq (Get-OcsrController c1)) 'controller still there'
+    Assert ((Get-OcsrSite A).Controllers.Count -eq 0) 'controller left in site'
+    Remove-OcsrController c1 -ErrorVariable err -ErrorAction SilentlyContinue
+    Assert ($err[0].FullyQualifiedErrorId -like 'ControllerNotFound*') 'no ControllerNotFound error'
+}
+
+# --- MetroCluster RPO ----------------------------------------------------------------------------
+
+Test 'Get-OcsrMetroClusterRpo has no limit until Set-OcsrMetroClusterRpo sets one' {
+    Assert ((Get-OcsrMetroClusterRpo) -eq [int]::MaxValue) 'default RPO'
+    Set-OcsrMetroClusterRpo 15
+    Assert ((Get-OcsrMetroClusterRpo) -eq 15) 'RPO not saved'
+}
+
+Test 'A second pwsh sees the same configuration' {
+    Add-OcsrSite A | Out-Null
+    Add-OcsrController c1 -ManagementAddress 127.0.0.2 | Out-Null
+    Move-OcsrController c1 A -Confirm:$false
+    $seen = & dotnet "$PSHOME/pwsh.dll" -NoProfile -Command "Import-Module '$Module'; (Get-OcsrSite A).Controllers"
+    Assert ($seen -eq 'c1') "second pwsh saw '$seen'"
+}
+
+Remove-Item -ErrorAction SilentlyContinue $env:OCSR_CLUSTER_STATE
+Write-Host "$script:passed passed, $script:failed failed"
+if ($script:failed -gt 0) { exit 1 }
