@@ -135,6 +135,29 @@ Test 'Remove-OcsrController deletes a controller and takes it out of its site' {
     Assert ($err[0].FullyQualifiedErrorId -like 'ControllerNotFound*') 'no ControllerNotFound error'
 }
 
+# --- storage controllers (the stand-in controllers must be running) -------------------------------
+
+function Set-Power([string]$Controller, [string]$State)
+{
+    Invoke-RestMethod -Method Post "http://127.0.0.1:8099/power/$Controller/$State" | Out-Null
+}
+
+Test 'Test-OcsrController says what is wrong with a controller, and nothing for a good one' {
+    Add-OcsrController good -ManagementAddress 127.0.0.2 -Credential (New-Credential ocsr 'Passw0rd!') -ManagementProtocol HTTPS | Out-Null
+    Add-OcsrController badpw -ManagementAddress 127.0.0.2 -Credential (New-Credential ocsr 'nope') | Out-Null
+    Add-OcsrController weak -ManagementAddress 127.0.0.2 -Credential (New-Credential limited 'Passw0rd!') | Out-Null
+    Add-OcsrController lonely -ManagementAddress 127.0.0.2 -Credential (New-Credential ocsr 'Passw0rd!') -Partner ghost | Out-Null
+    Assert ($null -eq (Test-OcsrController good)) 'a good controller reported a problem'
+    Assert ((Test-OcsrController badpw) -match 'user name or password') 'wrong password not reported'
+    Assert ((Test-OcsrController weak) -match 'lacks the capabilities') 'missing capabilities not reported'
+    Assert ((Test-OcsrController lonely) -match 'Partner controller ghost is not configured') 'missing partner not reported'
+    Assert ((Test-OcsrController x -ManagementAddress 127.0.0.3 -Credential (New-Credential root 'Passw0rd!') -ManagementProtocol HTTP) -eq $null) 'given details'
+    Set-Power filer-a off
+    try { $r = Test-OcsrController good; Assert ($r -match 'could not be validated') "powered-off controller not reported: $r" }
+    finally { Set-Power filer-a on }
+    Assert-Throws { Test-OcsrController nothere } 'No controller named nothere'
+}
+
 # --- MetroCluster RPO ----------------------------------------------------------------------------
 
 Test 'Get-OcsrMetroClusterRpo has no limit until Set-OcsrMetroClusterRpo sets one' {

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Xunit;
+
+// The tests share one stand-in cluster file setting and one set of stand-in controllers.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ValriVik.ClusterResource.Tests
 {

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace ValriVik.ClusterResource.Tests
 {
-    [Collection("cluster")]
     public class ConfigTests
     {
         [Fact]
