@@ -1,5 +1,5 @@
 # Cmdlet tests: imports the built module into pwsh and runs each cmdlet against the stand-in cluster
-# (and the stand-in controllers where a cmdlet talks to storage). Prints "N passed, N failed".
+# and the stand-in controllers (which must be running). Prints "N passed, N failed".
 param(
     [string]$Module = "$PSScriptRoot/../001_ValriVikClusterResource/src/Cmdlets/bin/Debug/net48/ValriVik.ClusterResource.Cmdlets.psd1"
 )
@@ -13,6 +13,7 @@ $script:failed = 0
 function Reset-Cluster
 {
     (Get-Content -Raw $seed).Replace('@HOST@', [Environment]::MachineName) | Set-Content $env:OCSR_CLUSTER_STATE
+    Invoke-RestMethod -Method Post http://127.0.0.1:8099/reset | Out-Null
 }
 
 function Test([string]$Name, [scriptblock]$Body)
@@ -156,6 +157,50 @@ Test 'Test-OcsrController says what is wrong with a controller, and nothing for 
     try { $r = Test-OcsrController good; Assert ($r -match 'could not be validated') "powered-off controller not reported: $r" }
     finally { Set-Power filer-a on }
     Assert-Throws { Test-OcsrController nothere } 'No controller named nothere'
+}
+
+# --- cluster resources ---------------------------------------------------------------------------
+
+function Add-SeededControllers
+{
+    $c = New-Credential ocsr 'Passw0rd!'
+    Add-OcsrSite A | Out-Null
+    Add-OcsrSite B | Out-Null
+    Add-OcsrController filer-a -ManagementAddress 127.0.0.2 -Credential $c -ManagementProtocol HTTPS -Partner filer-b | Out-Null
+    Add-OcsrController filer-b -ManagementAddress 127.0.0.3 -Credential $c -ManagementProtocol HTTPS -Partner filer-a | Out-Null
+    Move-OcsrController filer-a A -Confirm:$false
+    Move-OcsrController filer-b B -Confirm:$false
+    Move-OcsrHostNode ([Environment]::MachineName) A -Confirm:$false
+    Move-OcsrHostNode node-b B -Confirm:$false
+}
+
+Test 'Set-OcsrMetroClusterResource changes what Get-OcsrMetroClusterResource shows' {
+    Set-OcsrMetroClusterResource 'MetroCluster Resource 1' -PrimaryControllerName filer-b -RestartFailedCsvs $true | Out-Null
+    $r = Get-OcsrMetroClusterResource 'metrocluster*'
+    Assert ($r.PrimaryControllerName -eq 'filer-b' -and $r.RestartFailedCsvs -and $r.SetPreferredOwners) "shown: $r"
+    Assert-Throws { Set-OcsrMetroClusterResource 'SnapMirror Resource 1' -PrimaryControllerName x } 'is not a MetroCluster resource'
+    Assert-Throws { Set-OcsrMetroClusterResource nothere -PrimaryControllerName x } 'No resource named nothere'
+}
+
+Test 'Test-OcsrMetroClusterResource checks the primary controller and its partner' {
+    Add-SeededControllers
+    Assert ($null -eq (Test-OcsrMetroClusterResource 'MetroCluster Resource 1')) 'a good pair reported a problem'
+    Set-OcsrController filer-a -Partner ghost -ManagementProtocol HTTPS | Out-Null
+    Assert ((Test-OcsrMetroClusterResource 'MetroCluster Resource 1') -eq 'Controller ghost is not defined') 'missing partner not reported'
+}
+
+Test 'Set-OcsrSnapMirrorResource changes what Get-OcsrSnapMirrorResource shows' {
+    Set-OcsrSnapMirrorResource 'SnapMirror Resource 1' -RpoMinutes 30 -SnapMirrorSchedule '15 * * *' | Out-Null
+    $r = Get-OcsrSnapMirrorResource
+    Assert ($r.RpoMinutes -eq 30 -and $r.SnapMirrorSchedule -eq '15 * * *' -and $r.SnapMirrorLocation2 -eq 'filer-b:smvol_mirror') "shown: $r"
+    Assert-Throws { Set-OcsrSnapMirrorResource 'MetroCluster Resource 1' -RpoMinutes 1 } 'is not a SnapMirror resource'
+}
+
+Test 'Test-OcsrSnapMirrorResource checks a resource and given locations' {
+    Add-SeededControllers
+    Assert ($null -eq (Test-OcsrSnapMirrorResource 'SnapMirror Resource 1')) 'a good mirror reported a problem'
+    $problems = Test-OcsrSnapMirrorResource -SnapMirrorLocation1 filer-a:smvol -SnapMirrorLocation2 filer-b:nothere -SnapMirrorSchedule '0 * * *'
+    Assert ($problems -contains 'Volume filer-b:nothere does not exist') "problems: $problems"
 }
 
 # --- MetroCluster RPO ----------------------------------------------------------------------------

@@ -55,7 +55,7 @@ namespace ValriVik.ClusterResource {
 	    var usage = new UsageDetail();
 	    
 	    // Cluster Properties
-	    usage.WindowsVersion = Environment.OSVersion.Version.ToString();
+	    usage.WindowsVersion = System.Environment.OSVersion.Version.ToString();
 	    // The cluster name goes out only as a hash, never as plain text.
 	    usage.ClusterId = UsageReporter.ClusterName(clus);
 	    usage.ClusterNodeCount = clus.GetNodeNames().Count();

@@ -65,6 +65,42 @@ unsafe class ResourceHostService : IResourceHostService
         Module1.WriteToClusterLog(hResourceHandleIn, level, outputString);       
     }
 
+    public void Log(ResourceLogLevel level, string eventFormat, params object[] Args)
+    {
+        Log(_hResourceHandle, level, eventFormat, Args);
+    }
+
+    public void Debug(string eventFormat, params object[] Args)
+    {
+        Log(ResourceLogLevel.Debug, eventFormat, Args);
+    }
+
+    public void Info(string eventFormat, params object[] Args)
+    {
+        Log(ResourceLogLevel.Information, eventFormat, Args);
+    }
+
+    public void Warning(string eventFormat, params object[] Args)
+    {
+        Log(ResourceLogLevel.Warning, eventFormat, Args);
+    }
+
+    public void Error(string eventFormat, params object[] Args)
+    {
+        Log(ResourceLogLevel.Error, eventFormat, Args);
+    }
+
+    /// <summary>
+    /// Reports the resource's state to the cluster; the values of ResourceState are the cluster's own.
+    /// </summary>
+    public ResourceExitState SetResourceStatus(ResourceState state, int checkPoint = 0)
+    {
+        ResApi.RESOURCE_STATUS status = new ResApi.RESOURCE_STATUS();
+        status.ResourceState = (ValriVik.HostUtilities.ClusApi.CLUSTER_RESOURCE_STATE)state;
+        status.CheckPoint = (uint)checkPoint;
+        return (ResourceExitState)Module1.SetResourceStatus(_hResourceHandle, &status);
+    }
+
     void* _hResourceHandle;
     string _ResourceName;
     string _ResourceTypeName;

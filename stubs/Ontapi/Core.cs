@@ -65,6 +65,11 @@ namespace NetApp.Ontapi
                 }
                 throw new NaConnectionException(string.Format("No answer from {0}:{1}: {2}", server.Name, server.Port, ex.Message), ex);
             }
+            catch (IOException ex)
+            {
+                // The connection was dropped while the request or the answer was on its way.
+                throw new NaConnectionException(string.Format("No answer from {0}:{1}: {2}", server.Name, server.Port, ex.Message), ex);
+            }
         }
     }
 

@@ -22,6 +22,25 @@ namespace ValriVik.ClusterResource.Tests
         }
 
         /// <summary>
+        /// What the stand-in holds for a controller, as JSON.
+        /// </summary>
+        public static string State(string controller)
+        {
+            using (var client = new WebClient())
+            {
+                return client.DownloadString("http://127.0.0.1:8099/state/" + controller);
+            }
+        }
+
+        /// <summary>
+        /// The named controller, asked as root over HTTPS.
+        /// </summary>
+        public static StorageController Connect(string address)
+        {
+            return new StorageController(address, "root", Password, ManagementProtocol.HTTPS);
+        }
+
+        /// <summary>
         /// filer-a in site A with this machine, filer-b in site B with node-b; HA partners.
         /// </summary>
         public static OcsrConfig Configure()

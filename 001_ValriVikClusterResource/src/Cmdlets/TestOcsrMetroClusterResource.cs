@@ -37,7 +37,7 @@ namespace ValriVik.ClusterResource.Cmdlets
                 // This opens the live failover cluster, so the ByName path only works on a cluster
                 // member.
                 Cluster cluster = Cluster.Open();
-                Resource res = cluster.GetResource(Name);
+                var res = cluster.GetResource(Name);
                 if (res == null)
                 {
                     throw new InvalidOperationException("No resource named " + Name + " was found");

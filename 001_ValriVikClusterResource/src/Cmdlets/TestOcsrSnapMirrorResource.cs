@@ -46,7 +46,7 @@ namespace ValriVik.ClusterResource.Cmdlets
         {
             if (string.IsNullOrEmpty(SnapMirrorLocation1)) {
                 Cluster oCluster = Cluster.Open();
-                Resource oResource = oCluster.GetResource(Name);
+                var oResource = oCluster.GetResource(Name);
                 if (oResource == null)
                 {
                     throw new InvalidOperationException("No resource named " + Name + " was found");

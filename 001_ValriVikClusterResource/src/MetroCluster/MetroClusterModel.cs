@@ -64,9 +64,10 @@ namespace ValriVik.ClusterResource.MetroCluster {
 			try {
 				OcsrConfig config = this.ConfigLoader.LoadConfig();
 				Controller controller = config.GetController(this.PrimaryControllerName);
-				// The controller object is changed in memory only; nothing here writes the config
-				// back.
+				// The setter writes the config back; the model keeps the same time for Online's RPO
+				// check.
 				controller.ClusterUpTimestamp = Environment.Instance.Now();
+				this.ClusterUpTimestamp = controller.ClusterUpTimestamp;
 			} catch (Exception ex) {
 				HostService.Warning("Unable to record timestamp for RPO verification\r\n" + ex.ToString());
 			}

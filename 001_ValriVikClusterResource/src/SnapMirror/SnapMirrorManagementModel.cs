@@ -13,6 +13,8 @@ using NetApp.Ontapi.Filer.Volume801;
 
 namespace ValriVik.ClusterResource.SnapMirror
 {
+    using Resource = ValriVik.HostUtilities.ClusApi.Resource;
+
     /// <summary>
     /// Drives replication setup end to end: destination volume, first transfer, LUN mapping,
     /// schedule, then cluster resources. Each step reports progress to ProgressChanged subscribers.

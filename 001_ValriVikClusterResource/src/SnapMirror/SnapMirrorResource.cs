@@ -206,7 +206,7 @@ namespace ValriVik.ClusterResource.SnapMirror
                     HostService.Info("Waiting for takeover operation");
                     return true;
                 }
-                else if (status == VolumeStatus.Unknown)
+                else if (status == VolumeStatus.UnknownError)
                 {
                     HostService.Info("Unable to determine controller status: " + errorMessage);
                     return true;
@@ -244,7 +244,7 @@ namespace ValriVik.ClusterResource.SnapMirror
                 MirrorStatus mirrorStatus = _smModel.GetRemoteMirrorStatus();
                 // A broken-off or idle relationship is resynced with this side as source; a
                 // quiesced one only needs transfers resumed.
-                if (mirrorStatus == MirrorStatus.BrokenOff || mirrorStatus == MirrorStatus.Idle)
+                if (mirrorStatus == MirrorStatus.BrokenOff || mirrorStatus == MirrorStatus.Unknown)
                 {
                     HostService.Info("Resyncing mirror destination {0}", _smModel.RemotePath.FullPath);
                     _smModel.ResyncAsSource();

@@ -71,6 +71,12 @@ namespace ValriVik.HostUtilities.ClusApi
             Edit(e => e.SetAttributeValue("State", "Offline"));
         }
 
+        /// <summary>The state the resource monitor reports; the resource-monitor example writes it here.</summary>
+        public void SetState(CLUSTER_RESOURCE_STATE state)
+        {
+            Edit(e => e.SetAttributeValue("State", state.ToString().Substring("ClusterResource".Length)));
+        }
+
         /// <summary>Removes the resource and every dependency on it.</summary>
         public void Delete()
         {
