@@ -4,3 +4,11 @@
 namespace ValriVik.ClusterResource.Views
 {
 }
+
+namespace ValriVik.ClusterResource.Properties
+{
+}
+
+namespace ValriVik.PowerShell.SnapIns.Cmdlet
+{
+}

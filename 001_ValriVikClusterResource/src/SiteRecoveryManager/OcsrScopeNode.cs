@@ -45,7 +45,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
 
             this._loader = new ClusterRegistryConfigLoader();
             this.DisplayName = "OnCommand Site Recovery Manager";
-            this.EnabledStandardVerbs = StandardVerbs.Export | StandardVerbs.Refresh;            
+            this.EnabledStandardVerbs = StandardVerbs.Export | StandardVerbs.Refresh | StandardVerbs.Properties;            
             this.ImageIndex = 0;
             this.ViewDescriptions.Add(this.globalSiteViewDescription);
             this.ViewDescriptions.DefaultIndex = 0;
@@ -149,8 +149,8 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
             }
 
             config.CreateSite(dialog.SelectedName);
-            // The cache may still hold the old config for up to 10 seconds, so the new site node
-            // can be missing until it expires.
+            // The cached config predates the new site, so it is dropped before the tree is rebuilt.
+            _config = null;
             this.Refresh();
         }
 
@@ -183,8 +183,8 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
                 this.ViewDescriptions.Clear();
                 this.ViewDescriptions.Add(this.notLoadedDescription);
                 this.ViewDescriptions.DefaultIndex = 0;
-                ((SiteRecoveryManagerSnapIn)this.SnapIn).DoReSelect(this);                
-                ((SiteRecoveryManagerSnapIn)this.SnapIn).Log.Warning("Error loading OCSR Data\r\n\r\n" + ex.ToString());
+                ((SiteRecoveryManagerSnapIn)this.SnapIn)?.DoReSelect(this);                
+                ((SiteRecoveryManagerSnapIn)this.SnapIn)?.Log.Warning("Error loading OCSR Data\r\n\r\n" + ex.ToString());
                 // A failed load leaves _config and its timestamp unchanged.
                 return null;
             }

@@ -139,17 +139,17 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
             }
 
             // An exact, case-sensitive string match on the type name.
-            IEnumerable<Resource> resources = from res in clust.GetResources()
+            var resources = from res in clust.GetResources()
                                   where res.TypeName == "SnapMirror Resource"
                                   select res;
 
-            foreach (Resource resource in resources)
+            foreach (var resource in resources)
             {
                 ResultNode resultNode = new ResultNode { DisplayName = resource.Name };
                 // The sub-item order must follow the columns added in OnInitialize: Type, Status,
                 // Cluster Group, Owner Node.
                 resultNode.SubItemDisplayNames.Add(resource.TypeName);
-                Resource.Status status = resource.GetStatus();
+                var status = resource.GetStatus();
                 resultNode.SubItemDisplayNames.Add(status.State.ToString());
                 resultNode.SubItemDisplayNames.Add(status.GroupName);
                 resultNode.SubItemDisplayNames.Add(status.NodeName);
