@@ -203,6 +203,22 @@ Test 'Test-OcsrSnapMirrorResource checks a resource and given locations' {
     Assert ($problems -contains 'Volume filer-b:nothere does not exist') "problems: $problems"
 }
 
+Test 'Set-MetroClusterResource stores what Get-MetroClusterResource shows' {
+    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Secret-2') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential root 'Secret-3')
+    $r = Get-MetroClusterResource 'metrocluster resource 1'
+    Assert ($r.PrimaryHostname -eq '127.0.0.2' -and $r.PrimaryRequireSSL -and -not $r.SecondaryRequireSSL -and $r.SecondaryHostname -eq '127.0.0.3') "shown: $r"
+    Assert ($r.PrimaryCredential.GetNetworkCredential().Password -eq 'Secret-2' -and $r.SecondaryCredential.UserName -eq 'root') 'credentials'
+    Assert (-not (Select-String -Quiet -SimpleMatch 'Secret-2' $env:OCSR_CLUSTER_STATE)) 'password stored in clear text'
+    Assert-Throws { Set-MetroClusterResource nothere -PrimaryHostname x } 'Resource nothere was not found'
+}
+
+Test 'Test-MetroClusterResource reports the problems of each controller' {
+    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Passw0rd!') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential limited 'Passw0rd!')
+    $result = Get-MetroClusterResource 'MetroCluster Resource 1' | Test-MetroClusterResource
+    Assert (-not $result.Successful -and -not $result.PrimaryControllerErrors) "primary: $($result.PrimaryControllerErrors)"
+    Assert ($result.SecondaryControllerErrors -match 'lacks the capabilities') "secondary: $($result.SecondaryControllerErrors)"
+}
+
 # --- MetroCluster RPO ----------------------------------------------------------------------------
 
 Test 'Get-OcsrMetroClusterRpo has no limit until Set-OcsrMetroClusterRpo sets one' {

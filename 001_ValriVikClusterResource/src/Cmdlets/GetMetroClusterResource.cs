@@ -51,13 +51,13 @@ namespace ValriVik.ClusterResource.Cmdlets
             return new MetroClusterParameters
             {
                 ResourceName = resource.Name,
-                PrimaryHostname = this.getStringProperty(resource, MetroClusterResourceType.PrimaryControllerKey),
-                PrimaryCredential = this.getCredential(resource, MetroClusterResourceType.PrimaryUserKey, MetroClusterResourceType.PrimaryPasswordKey),
-                PrimaryRequireSSL = this.getBool(resource, MetroClusterResourceType.PrimaryRequireSSLKey),
+                PrimaryHostname = this.getStringProperty(resource, "Primary Controller"),
+                PrimaryCredential = this.getCredential(resource, "Primary Controller Username", "Primary Controller Password"),
+                PrimaryRequireSSL = this.getBool(resource, "Primary Controller Require SSL"),
 
-                SecondaryHostname = this.getStringProperty(resource, MetroClusterResourceType.SecondaryControllerKey),
-                SecondaryCredential = this.getCredential(resource, MetroClusterResourceType.SecondaryUserKey, MetroClusterResourceType.SecondaryPasswordKey),
-                SecondaryRequireSSL = this.getBool(resource, MetroClusterResourceType.SecondaryRequireSSLKey),
+                SecondaryHostname = this.getStringProperty(resource, "Secondary Controller"),
+                SecondaryCredential = this.getCredential(resource, "Secondary Controller Username", "Secondary Controller Password"),
+                SecondaryRequireSSL = this.getBool(resource, "Secondary Controller Require SSL"),
             };
         }
 
