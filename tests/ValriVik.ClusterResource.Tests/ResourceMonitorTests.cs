@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using NetApp.Ontapi.Filer.Cf;
 using ValriVik.ClusterResource.Config;
 using ValriVik.ClusterResource.Examples;
@@ -152,9 +153,10 @@ namespace ValriVik.ClusterResource.Tests
                 Controllers.Reset();
                 Controllers.Configure();
                 new UsageReporter().GenerateReport();
+                new UsageReporter().GenerateReport();
                 OcsrConfig config = new ClusterRegistryConfigLoader().LoadConfig();
                 Assert.Contains("McRes:1,SmRes:1", config.UsageData);
-                Assert.Contains("ClusNodes:2", Controllers.State("filer-a"));
+                Assert.Single(Controllers.State("filer-a").Split(new[] { "ClusNodes:2" }, StringSplitOptions.None).Skip(1));
             }
         }
 
