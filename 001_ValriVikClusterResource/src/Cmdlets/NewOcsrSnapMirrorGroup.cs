@@ -58,11 +58,11 @@ namespace ValriVik.ClusterResource.Cmdlets
             var validator = new SnapMirrorValidator();
             // Validation runs before any config is loaded or controller created, so a malformed
             // location or schedule fails without touching storage.
-            IList<string> errors = validator.Validate(this.SourceLocation, this.DestinationLocation, this.SnapMirrorSchedule, true);
+            IList<string> errors = validator.Validate(this.SourceLocation, this.DestinationLocation, this.SnapMirrorSchedule ?? "- - - -", true);
             if (errors != null && errors.Count > 0)
             {
-                throw new InvalidOperationException("Please correct the following errors :" + Environment.NewLine + "\t"
-                                                    + string.Join(Environment.NewLine + "\t", errors.ToArray()));
+                throw new InvalidOperationException("Please correct the following errors :" + System.Environment.NewLine + "\t"
+                                                    + string.Join(System.Environment.NewLine + "\t", errors.ToArray()));
             }
 
 
@@ -91,6 +91,15 @@ namespace ValriVik.ClusterResource.Cmdlets
                 throw new InvalidOperationException(SnapMirrorValidator.ControllerNotDefined(model.RemotePath.Controller));
             }           
             model.RemoteController = _controllerFactory.CreateController(dstController);
+            // A vFiler's volume is created by its parent controller, as in the mirror wizard.
+            if (dstController.ControllerType == NetApp.Ontapi.ConnectionType.vFiler && !string.IsNullOrEmpty(dstController.VParent))
+            {
+                var parentController = model.Config.GetController(dstController.VParent);
+                if (parentController != null)
+                {
+                    model.RemoteParentController = _controllerFactory.CreateController(parentController);
+                }
+            }
 
             // With no schedule given, "- - - -" is parsed instead, so model.Schedule is always set
             // before CreateMirror runs.
@@ -105,7 +114,7 @@ namespace ValriVik.ClusterResource.Cmdlets
             }
 
             model.DestinationIgroups = DestinationIGroups;
-            model.SourceIgroups = SourceIGroups;
+            model.SourceIgroups = SourceIGroups ?? new string[0];
             // Under -WhatIf or a declined confirmation, the work above has still run, but nothing
             // is created.
             if (ShouldProcess(string.Format("Configuring group {0} with SnapMirror relationship from {1} to {2}.", model.ClusterGroup, model.LocalPath, model.RemotePath),

@@ -241,7 +241,7 @@ namespace ValriVik.ClusterResource.SnapMirror
             {
                 foreach (var igroup in iGroups)
                 {
-                    SendProgress("Mapping LUN " + lun + " to igroup " + igroup, 90);
+                    SendProgress("Mapping LUN " + lun.Path + " to igroup " + igroup, 90);
                     try
                     {
                         controller.Lun.Map(lun.Path, igroup);
