@@ -1,6 +1,10 @@
 // Stand-in for the host's disk inquiry: lists the host disks (storage-controller LUNs) that the
 // Disk elements of the cluster state file describe. A disk whose MBR signature or GPT id is the
 // DiskSignature or DiskIdGuid of a "Physical Disk" resource comes back as a ClusterDiskResource.
+// A rescan finds no new disks here (the stand-in cluster cannot see the controllers): the file describes
+// this host's disks, the seed those of the LUNs mapped to this host's site-A igroup. A mirror's
+// destination LUN is a copy with its source's signature, so the disk resource made from the source
+// disk also serves the destination site's nodes; their disks need not be described.
 using System;
 using System.Collections.Generic;
 using System.Linq;
