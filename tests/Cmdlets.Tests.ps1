@@ -203,6 +203,56 @@ Test 'Test-OcsrSnapMirrorResource checks a resource and given locations' {
     Assert ($problems -contains 'Volume filer-b:nothere does not exist') "problems: $problems"
 }
 
+function Get-ControllerState([string]$Controller) { Invoke-RestMethod "http://127.0.0.1:8099/state/$Controller" }
+
+function Get-ClusterResource([string]$Name) { ([xml](Get-Content -Raw $env:OCSR_CLUSTER_STATE)).Cluster.Resource | Where-Object Name -eq $Name }
+
+Test 'New-OcsrSnapMirrorGroup mirrors a volume to the other site and puts the resource in the group' {
+    Add-SeededControllers
+    New-OcsrSnapMirrorGroup 'App Group' filer-a:appvol filer-b:appvol_mirror -DestinationAggregate aggr0 -DestinationIGroups site_b -Confirm:$false
+    $b = Get-ControllerState filer-b
+    Assert (($b.Relationships | Where-Object Destination -eq 'filer-b:appvol_mirror').State -eq 'snapmirrored') 'not snapmirrored'
+    Assert (($b.Controller.Luns | Where-Object Path -eq '/vol/appvol_mirror/lun0').Maps.Igroup -eq 'site_b') 'LUN not mapped'
+    $r = Get-OcsrSnapMirrorResource 'SnapMirror Resource 2'
+    Assert ($r.SnapMirrorLocation1 -eq 'filer-a:appvol' -and $r.SnapMirrorLocation2 -eq 'filer-b:appvol_mirror' -and $r.SnapMirrorSchedule -eq '- - - -') "listed: $r"
+    $res = Get-ClusterResource 'SnapMirror Resource 2'
+    Assert ($res.Group -eq 'App Group' -and $res.State -eq 'Online') "resource: $($res.Group) $($res.State)"
+    Assert ((Get-ClusterResource 'SnapMirror Disk 1').DependsOn -eq 'SnapMirror Resource 2') 'disk resource does not depend on the mirror'
+}
+
+function Assert-MirrorFails([string]$Destination, [string]$Pattern)
+{
+    try { New-OcsrSnapMirrorGroup 'App Group' filer-a:appvol $Destination -DestinationAggregate aggr0 -DestinationIGroups site_b -Confirm:$false; throw 'no error' }
+    catch { Assert ($_.Exception.InnerException.Message -match $Pattern) "wrong error: $_" }
+}
+
+Test 'New-OcsrSnapMirrorGroup resumes on an existing relationship, and refuses a destination it cannot use' {
+    Add-SeededControllers
+    New-OcsrSnapMirrorGroup 'App Group' filer-a:smvol filer-b:smvol_mirror -DestinationAggregate aggr0 -DestinationIGroups site_b -SourceIGroups site_a -SnapMirrorSchedule '0 * * *' -Confirm:$false
+    Assert ((Get-ClusterResource 'SnapMirror Resource 2').Group -eq 'App Group') 'no resource after resuming'
+    Assert-MirrorFails filer-b:smvol_mirror 'already mirrored to another source \(filer-a:smvol\)'
+    Assert-MirrorFails filer-b:vol0 'Existing destination volume vol0 of size \d+ does not match'
+}
+
+Test 'New-OcsrSnapMirrorGroup reports every validation error before it changes anything' {
+    Add-SeededControllers
+    Assert-Throws { New-OcsrSnapMirrorGroup 'App Group' filer-a:appvol filer-c:x -SnapMirrorSchedule often -DestinationAggregate aggr0 -DestinationIGroups site_b -Confirm:$false } '(?s)not recognized as a valid SnapMirror schedule.*Controller filer-c is not defined'
+    Assert-Throws { New-OcsrSnapMirrorGroup 'App Group' filer-a:nothere filer-a:x -DestinationAggregate aggr0 -DestinationIGroups site_b -Confirm:$false } '(?s)Volume filer-a:nothere does not exist.*both defined at the same site A'
+    Assert ((Get-ControllerState filer-a).Controller.Volumes.Name -notcontains 'x' -and $null -eq (Get-ClusterResource 'SnapMirror Resource 2')) 'changed'
+}
+
+Test "New-OcsrSnapMirrorGroup has a vFiler's parent create the vFiler's volume" {
+    Add-SeededControllers
+    Add-OcsrController vfiler-b1 -ManagementAddress 127.0.0.4 -Credential (New-Credential ocsr 'Passw0rd!') -ManagementProtocol HTTP | Out-Null
+    Move-OcsrController vfiler-b1 B -Confirm:$false
+    $vfiler = [ValriVik.ClusterResource.Config.ClusterRegistryConfigLoader]::new().LoadConfig().GetController('vfiler-b1')
+    $vfiler.ControllerType = 'vFiler'
+    $vfiler.VParent = 'filer-b'
+    New-OcsrSnapMirrorGroup 'App Group' filer-a:appvol vfiler-b1:appvol_mirror -DestinationAggregate aggr0 -DestinationIGroups site_b -Confirm:$false
+    Assert (((Get-ControllerState filer-b).Controller.Volumes | Where-Object Name -eq appvol_mirror).Owner -eq 'vfiler-b1') 'volume not given to the vFiler'
+    Assert (((Get-ControllerState filer-a).Relationships | Where-Object Destination -eq 'vfiler-b1:appvol_mirror').State -eq 'snapmirrored') 'not snapmirrored'
+}
+
 # --- MetroCluster RPO ----------------------------------------------------------------------------
 
 Test 'Get-OcsrMetroClusterRpo has no limit until Set-OcsrMetroClusterRpo sets one' {
