@@ -216,14 +216,14 @@ namespace ValriVik.ClusterResource.SnapMirror
 
                 foreach (ScheduleItem item2 in ScheduleChooser.Items)
                 {
-                    if (!string.IsNullOrEmpty(item2.ScheduleString) && valueStr.StartsWith(item2.ScheduleString))
+                    if (item2.ScheduleString == null || valueStr.StartsWith(item2.ScheduleString))
                     {
                         ScheduleChooser.SelectedItem = item2;
                         item = item2;
                         break;
                     }
                 }
-                // If no listed preset is a prefix of the schedule, the default item is selected.
+                // Custom, last in the list, takes a schedule that no listed preset is a prefix of.
                 if (item == null)
                 {
                     SelectDefault();
