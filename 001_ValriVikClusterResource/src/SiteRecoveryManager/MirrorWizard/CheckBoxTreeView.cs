@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
@@ -15,9 +16,20 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
             base.OnBeforeCheck(e);
         }
 
+        /// <summary>
+        /// Owner drawn (OwnerDrawAll): only igroup rows get a check box, greyed when disabled or
+        /// locked; the rows of a disabled igroup are written in grey.
+        /// </summary>
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
         {
-            e.DrawDefault = true;
+            var igroup = e.Node as CheckBoxTreeNode ?? e.Node.Parent as CheckBoxTreeNode;
+            Rectangle label = e.Node.Bounds;
+            if (e.Node is CheckBoxTreeNode)
+            {
+                ControlPaint.DrawCheckBox(e.Graphics, label.Left - 16, label.Top + (label.Height - 13) / 2, 13, 13,
+                    (e.Node.Checked ? ButtonState.Checked : ButtonState.Normal) | (igroup.Enabled && !igroup.Locked ? ButtonState.Normal : ButtonState.Inactive));
+            }
+            TextRenderer.DrawText(e.Graphics, e.Node.Text, Font, label, igroup == null || igroup.Enabled ? ForeColor : SystemColors.GrayText, TextFormatFlags.VerticalCenter);
             base.OnDrawNode(e);
         }
 
