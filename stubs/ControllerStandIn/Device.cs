@@ -4,7 +4,6 @@ using NetApp.Ontapi;
 using NetApp.Ontapi.ErrnoException;
 using NetApp.Ontapi.Filer.Cf;
 using NetApp.Ontapi.Filer.Ems;
-using NetApp.Ontapi.Filer.Iscsi;
 using NetApp.Ontapi.Filer.License;
 using NetApp.Ontapi.Filer.Lun73;
 using NetApp.Ontapi.Filer.Net733;
@@ -14,7 +13,6 @@ using NetApp.Ontapi.Filer.Snapshot73;
 using NetApp.Ontapi.Filer.System801;
 using NetApp.Ontapi.Filer.Useradmin;
 using NetApp.Ontapi.Filer.Vfiler73;
-using A = NetApp.Ontapi.Filer.Aggr;
 using A73 = NetApp.Ontapi.Filer.Aggr73;
 using V = NetApp.Ontapi.Filer.Volume;
 using V801 = NetApp.Ontapi.Filer.Volume801;
@@ -138,8 +136,6 @@ public static class Device
             case CfForceTakeover:
                 c.Resp.TakeoverAt = now;
                 return new CfForceTakeoverResult();
-            case IscsiServiceStatus:
-                return new IscsiServiceStatusResult { IsAvailable = !Onlining(c) };
             case EmsAutosupportLog e:
                 d.Ems.Add(string.Format("{0:u} level {1} {2} {3}: {4} ({5}, {6}, {7}, autosupport {8})",
                     now, e.LogLevel, e.Category, e.EventId, e.EventDescription, e.EventSource, e.ComputerName, e.AppVersion, e.AutoSupport));
@@ -221,11 +217,8 @@ public static class Device
                 var vol = FindVol(c, sr.Volume);
                 vol.SnapReserve = sr.Percentage ?? vol.SnapReserve;
                 return new SnapshotSetReserveResult();
-            case A.AggrListInfo al:
-                var aggrs = Aggrs(w, c, al.Aggregate);
-                return new A.AggrListInfoResult { Aggregates = aggrs.Select(a => new A.AggrInfo { Name = a.Name, MirrorStatus = a.MirrorStatus }).ToArray() };
             case A73.AggrListInfo al:
-                aggrs = Aggrs(w, c, al.Aggregate);
+                var aggrs = Aggrs(w, c, al.Aggregate);
                 return new A73.AggrListInfoResult { Aggregates = aggrs.Select(a => new A73.AggrInfo { Name = a.Name, MirrorStatus = a.MirrorStatus }).ToArray() };
             case SnapmirrorGetStatus sg:
                 // The relationships this controller is source or destination of, filtered by location.

@@ -74,12 +74,10 @@ namespace NetApp.Ontapi
     }
 
     /// <summary>
-    /// Common result fields; the errors themselves arrive as exceptions.
+    /// The base of every result; errors arrive as exceptions.
     /// </summary>
     public abstract class OntapiResultBase
     {
-        public int Errno { get; set; }
-        public string FailureReason { get; set; }
     }
 
     public enum ConnectionType
@@ -240,7 +238,6 @@ namespace NetApp.Ontapi.Filer
 }
 
 // Namespaces the callers only import.
-namespace NetApp.Ontapi.Filer.Fcp { public static class FcpNamespaceAnchor { } }
 namespace NetApp.Ontapi.Filer.C { public static class CNamespaceAnchor { } }
 namespace NetApp.Ontapi.Filer.Diag { public static class DiagNamespaceAnchor { } }
 namespace NetApp.Ontapi.Filer.Nfs { public static class NfsNamespaceAnchor { } }

@@ -85,25 +85,6 @@ namespace NetApp.Ontapi.Filer.Volume801
     }
 }
 
-namespace NetApp.Ontapi.Filer.Aggr
-{
-    public class AggrInfo
-    {
-        public string Name { get; set; }
-        public string MirrorStatus { get; set; }
-    }
-
-    public class AggrListInfo : NaApi<AggrListInfoResult>
-    {
-        public string Aggregate { get; set; }
-    }
-
-    public class AggrListInfoResult : OntapiResultBase
-    {
-        public AggrInfo[] Aggregates { get; set; }
-    }
-}
-
 namespace NetApp.Ontapi.Filer.Aggr73
 {
     public class AggrInfo

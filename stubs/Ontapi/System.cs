@@ -38,18 +38,6 @@ namespace NetApp.Ontapi.Filer.Cf
     }
 }
 
-namespace NetApp.Ontapi.Filer.Iscsi
-{
-    public class IscsiServiceStatus : NaApi<IscsiServiceStatusResult>
-    {
-    }
-
-    public class IscsiServiceStatusResult : OntapiResultBase
-    {
-        public bool? IsAvailable { get; set; }
-    }
-}
-
 namespace NetApp.Ontapi.Filer.Ems
 {
     public class EmsAutosupportLog : NaApi<EmsAutosupportLogResult>
