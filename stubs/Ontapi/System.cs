@@ -1,5 +1,5 @@
 // Replacement for the storage-controller client library, written from the callers: requests and results
-// for HA (cf) status and takeover, iSCSI, EMS log, options, ping, users, system, vFilers and licences.
+// for HA (cf) status and takeover, EMS log, options, ping, users, system, vFilers and licences.
 
 namespace NetApp.Ontapi.Filer.Options
 {
