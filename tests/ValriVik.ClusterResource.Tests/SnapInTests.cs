@@ -233,6 +233,24 @@ namespace ValriVik.ClusterResource.Tests
         }
 
         [Fact]
+        public void AControllerRenamedOnItsPageIsPastedUnderItsNewName()
+        {
+            using (new ClusterState())
+            {
+                Controllers.Configure();
+                var snapIn = new SiteRecoveryManagerSnapIn();
+                View view = ConsoleHost.ShowView(Scope(snapIn, "B"));
+                PropertySheet sheet = NewController(view);
+                Field(sheet.Pages.Single(), "Name:").Text = "filer-c";
+                Field(sheet.Pages.Single(), "Management address:").Text = "127.0.0.5";
+                Assert.True(ConsoleHost.Apply(sheet));
+
+                Assert.True(ConsoleHost.Paste(Scope(snapIn, "A"), view));
+                Assert.Equal(new[] { "filer-a", "filer-c" }, Config().GetSite("A").Controllers);
+            }
+        }
+
+        [Fact]
         public void RootPagesSaveTheFailoverLimitAndShowTheVersion()
         {
             using (new ClusterState())

@@ -33,8 +33,8 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
                 Tuple.Create("Protocol:", (Control)_protocol), Tuple.Create("User:", (Control)_user), Tuple.Create("Password:", (Control)_password),
                 Tuple.Create("HA partner:", (Control)_partner), Tuple.Create("Type:", (Control)_type), Tuple.Create("vFiler parent:", (Control)_parent) })
             {
-                Controls.Add(new Label { Text = field.Item1, Location = new Point(12, y + 3), Size = new Size(115, 13) });
-                field.Item2.Location = new Point(130, y);
+                Controls.Add(new Label { Text = field.Item1, Location = new Point(12, y + 3), AutoSize = true });
+                field.Item2.Location = new Point(140, y);
                 field.Item2.Width = 200;
                 field.Item2.TextChanged += Edited;
                 Controls.Add(field.Item2);
@@ -114,7 +114,15 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
             controller.Partner = _partner.Text.Trim();
             controller.ControllerType = (ConnectionType)_type.SelectedItem;
             controller.VParent = _parent.Enabled ? _parent.Text.Trim() : "";
+            bool renamed = node.DisplayName != name;
             node.DisplayName = _controllerName = name;
+            if (renamed)
+            {
+                // The selection's shared data carries the row's name; selecting the row again
+                // gives it the new one.
+                node.SendSelectionRequest(false);
+                node.SendSelectionRequest(true);
+            }
             _page.Dirty = false;
             return true;
         }
