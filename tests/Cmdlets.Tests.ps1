@@ -104,6 +104,8 @@ Test 'Controller names are unique and looked up without regard to case' {
 
 Test 'Set-OcsrController changes a controller and reports an unknown one' {
     Add-OcsrController c1 -ManagementAddress 127.0.0.2 -ManagementProtocol HTTPS | Out-Null
+    Set-OcsrController c1 -Partner c2 | Out-Null
+    Assert ("$((Get-OcsrController c1).ManagementProtocol)" -eq 'HTTPS') 'protocol changed though not given'
     $out = Set-OcsrController C1 -ManagementAddress 127.0.0.3 -ManagementProtocol HTTP -Credential (New-Credential root 'pw2')
     Assert ($out.ManagementAddress -eq '127.0.0.3') 'Set-OcsrController output'
     $c = Get-OcsrController c1
@@ -204,19 +206,25 @@ Test 'Test-OcsrSnapMirrorResource checks a resource and given locations' {
 }
 
 Test 'Set-MetroClusterResource stores what Get-MetroClusterResource shows' {
-    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Secret-2') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential root 'Secret-3')
+    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Secret-2') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential root 'Secret-3') -SecondaryRequireSSL:$false
     $r = Get-MetroClusterResource 'metrocluster resource 1'
     Assert ($r.PrimaryHostname -eq '127.0.0.2' -and $r.PrimaryRequireSSL -and -not $r.SecondaryRequireSSL -and $r.SecondaryHostname -eq '127.0.0.3') "shown: $r"
     Assert ($r.PrimaryCredential.GetNetworkCredential().Password -eq 'Secret-2' -and $r.SecondaryCredential.UserName -eq 'root') 'credentials'
+    Set-MetroClusterResource 'MetroCluster Resource 1' -SecondaryHostname 127.0.0.4
+    $r = Get-MetroClusterResource
+    Assert ($r.SecondaryHostname -eq '127.0.0.4' -and $r.PrimaryRequireSSL) "SSL flag not kept: $r"
     Assert (-not (Select-String -Quiet -SimpleMatch 'Secret-2' $env:OCSR_CLUSTER_STATE)) 'password stored in clear text'
     Assert-Throws { Set-MetroClusterResource nothere -PrimaryHostname x } 'Resource nothere was not found'
 }
 
 Test 'Test-MetroClusterResource reports the problems of each controller' {
-    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Passw0rd!') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential limited 'Passw0rd!')
+    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Passw0rd!') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential limited 'Passw0rd!') -SecondaryRequireSSL:$false
     $result = Get-MetroClusterResource 'MetroCluster Resource 1' | Test-MetroClusterResource
-    Assert (-not $result.Successful -and -not $result.PrimaryControllerErrors) "primary: $($result.PrimaryControllerErrors)"
+    Assert (-not $result -and -not $result.Successful -and -not $result.PrimaryControllerErrors) "primary: $($result.PrimaryControllerErrors)"
     Assert ($result.SecondaryControllerErrors -match 'lacks the capabilities') "secondary: $($result.SecondaryControllerErrors)"
+    $noUser = Get-MetroClusterResource 'MetroCluster Resource 1'
+    $noUser.PrimaryCredential = $null
+    Assert (($noUser | Test-MetroClusterResource).PrimaryControllerErrors -match 'not valid') 'no error for a missing user'
 }
 
 function Get-ControllerState([string]$Controller) { Invoke-RestMethod "http://127.0.0.1:8099/state/$Controller" }
@@ -225,6 +233,12 @@ function Get-ClusterResource([string]$Name) { ([xml](Get-Content -Raw $env:OCSR_
 
 Test 'New-OcsrSnapMirrorGroup mirrors a volume to the other site and puts the resource in the group' {
     Add-SeededControllers
+    $state = [xml](Get-Content -Raw $env:OCSR_CLUSTER_STATE)
+    $lun1 = ($state.Cluster.Disk | Where-Object Volume -eq appvol).Clone()
+    $lun1.LunPath = '/vol/appvol/lun1'
+    $lun1.MbrSignature = '439041028'
+    $state.Cluster.AppendChild($lun1) | Out-Null
+    $state.Save($env:OCSR_CLUSTER_STATE)
     New-OcsrSnapMirrorGroup 'App Group' filer-a:appvol filer-b:appvol_mirror -DestinationAggregate aggr0 -DestinationIGroups site_b -Confirm:$false
     $b = Get-ControllerState filer-b
     Assert (($b.Relationships | Where-Object Destination -eq 'filer-b:appvol_mirror').State -eq 'snapmirrored') 'not snapmirrored'
@@ -234,6 +248,7 @@ Test 'New-OcsrSnapMirrorGroup mirrors a volume to the other site and puts the re
     $res = Get-ClusterResource 'SnapMirror Resource 2'
     Assert ($res.Group -eq 'App Group' -and $res.State -eq 'Online') "resource: $($res.Group) $($res.State)"
     Assert ((Get-ClusterResource 'SnapMirror Disk 1').DependsOn -eq 'SnapMirror Resource 2') 'disk resource does not depend on the mirror'
+    Assert ((Get-ClusterResource 'SnapMirror Disk 2').DependsOn -eq 'SnapMirror Resource 2') 'no resource for the second LUN'
 }
 
 function Assert-MirrorFails([string]$Destination, [string]$Pattern)

@@ -244,7 +244,7 @@ namespace ValriVik.ClusterResource
 
         /// <summary>
         /// Loops until no volumes are onlining and at least one LUN exists, polling each second;
-        /// with no LUNs at all it never returns, and Terminate does not stop it.
+        /// with no LUNs at all it polls until Terminate stops it.
         /// </summary>
         private void WaitForLuns()
         {
@@ -253,7 +253,7 @@ namespace ValriVik.ClusterResource
             try
             {
                 StorageController primaryController = GetController(ControllerRole.Primary);
-                while (onlining || (numLuns == 0))
+                while ((onlining || (numLuns == 0)) && !terminating)
                 {
                     LunListInfoResult result = primaryController.Invoke(new LunListInfo());
 
@@ -464,9 +464,12 @@ namespace ValriVik.ClusterResource
 
         private void Disconnect()
         {
-            for (int i = 0; i < _controllers.Length; i++)
+            lock (_controllerLock)
             {
-                _controllers[i] = null;
+                for (int i = 0; i < _controllers.Length; i++)
+                {
+                    _controllers[i] = null;
+                }
             }
         }
 
@@ -478,9 +481,10 @@ namespace ValriVik.ClusterResource
         /// </summary>
         private StorageController GetController(ControllerRole role)
         {
-            if (_controllers[(int)role] != null)
+            StorageController controller = _controllers[(int)role];
+            if (controller != null)
             {
-                return _controllers[(int)role];
+                return controller;
             }
             lock (_controllerLock)
             {
@@ -493,8 +497,8 @@ namespace ValriVik.ClusterResource
                     CreateController(PrimaryControllerName, PrimaryUsername, PrimaryPassword, PrimaryRequireSSL);
                 _controllers[(int)ControllerRole.Secondary] =
                     CreateController(SecondaryControllerName, SecondaryUsername, SecondaryPassword, SecondaryRequireSSL);
+                return _controllers[(int)role];
             }
-            return _controllers[(int)role];
         }
 
         private StorageController CreateController(string hostname, string user, string pass, bool RequireSSL)

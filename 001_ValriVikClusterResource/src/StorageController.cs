@@ -58,6 +58,7 @@ namespace ValriVik.ClusterResource
 
         private void CheckHostname(string hostname)
         {
+            _dnsLookupHandle = new AutoResetEvent(false);
             IAsyncResult dnsRequest = null;
             dnsRequest = global::System.Net.Dns.BeginGetHostAddresses(hostname, new AsyncCallback(a =>
             {

@@ -45,7 +45,7 @@ namespace ValriVik.ClusterResource {
 		throw new ApplicationException("Unable to report usage data", error);
 	    }
 
-	    // These assignments only change the loaded config object; nothing here writes them back.
+	    // The setters write both values back to the cluster registry.
 	    config.UsageReportTimestamp = System.DateTime.Now;
 	    config.UsageData = value;
 	}
@@ -76,8 +76,8 @@ namespace ValriVik.ClusterResource {
 	    usage.VmLunCount = vmDisks.Count();
 	    usage.CsvCount = disks.Count(d => d.HostVolumeIsCsv);
 
-	    // This matches resources whose type name is exactly the empty string.
-	    var sqlResources = resources.Where(r => r.TypeName == "").ToList();
+	    // SQL Server instances are the cluster's "SQL Server" resources.
+	    var sqlResources = resources.Where(r => r.TypeName == "SQL Server").ToList();
 	    usage.SqlInstanceCount = sqlResources.Count();
 	    var sqlGroups = sqlResources.Select(r => r.GetStatus().GroupName).ToList();
 	    var sqlDisks = clusDisks.Where(d => sqlGroups.Contains(d.ClusterGroup));

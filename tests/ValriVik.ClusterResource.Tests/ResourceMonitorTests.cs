@@ -33,8 +33,14 @@ namespace ValriVik.ClusterResource.Tests
                 Assert.Equal("CONNECTED", CfState());
                 Assert.Equal(CLUSTER_RESOURCE_STATE.ClusterResourceOnline, Cluster.Open().GetResource(MetroCluster).GetStatus().State);
                 monitor.Offline();
-                monitor.Close();
                 Assert.Equal(CLUSTER_RESOURCE_STATE.ClusterResourceOffline, Cluster.Open().GetResource(MetroCluster).GetStatus().State);
+
+                // A new primary is followed: with filer-a off, filer-b is up and nothing is taken over.
+                Assert.Equal(0u, monitor.SetPrivateProperties(new Dictionary<string, string> { { "Primary Controller", "filer-b" } }));
+                Controllers.Power("filer-a", false);
+                Assert.Equal(CLUSTER_RESOURCE_STATE.ClusterResourceOnline, monitor.Online());
+                Assert.NotEqual("TAKEOVER", CfState());
+                monitor.Close();
             }
         }
 
@@ -152,10 +158,12 @@ namespace ValriVik.ClusterResource.Tests
             {
                 Controllers.Reset();
                 Controllers.Configure();
+                Cluster.Open().GetGroup("SM Group").CreateResource("SQL Server", "SQL Server");
                 new UsageReporter().GenerateReport();
                 new UsageReporter().GenerateReport();
                 OcsrConfig config = new ClusterRegistryConfigLoader().LoadConfig();
                 Assert.Contains("McRes:1,SmRes:1", config.UsageData);
+                Assert.Contains("SqlInsts:1,SqlLuns:1", config.UsageData);
                 Assert.Single(Controllers.State("filer-a").Split(new[] { "ClusNodes:2" }, StringSplitOptions.None).Skip(1));
             }
         }

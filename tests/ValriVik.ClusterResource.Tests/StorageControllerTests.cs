@@ -22,7 +22,10 @@ namespace ValriVik.ClusterResource.Tests
         [Fact]
         public void RefusedCredentialsAreNotConnectionErrors()
         {
+            Controllers.Reset();
             var wrongPassword = new StorageController("127.0.0.2", "ocsr", "wrong", ManagementProtocol.Auto);
+            Assert.Throws<NaAuthException>(() => wrongPassword.System.GetVersion());
+            wrongPassword.Open();
             Assert.Throws<NaAuthException>(() => wrongPassword.System.GetVersion());
 
             var nobodyThere = new StorageController("127.0.0.9", "ocsr", Controllers.Password, ManagementProtocol.Auto);

@@ -115,14 +115,18 @@ namespace ValriVik.ClusterResource.Tests
         }
 
         /// <summary>
-        /// App Group, filer-a:source to filer-b:destination in aggr0, hourly: on to the igroup step.
+        /// App Group, filer-a:source to filer-b:destination in aggr0, hourly: on to the igroup step. A volume of
+        /// filer-b is picked first: another controller takes Next back until one of its volumes is picked.
         /// </summary>
         private static void ToIGroups(Form wizard, string source, string destination)
         {
             Next(wizard);
             Select(wizard, "AppGroupBox", "App Group");
             Next(wizard);
+            Select(wizard, "ControllerCombo", "filer-b");
+            Select(wizard, "VolumeCombo", "vol0");
             Select(wizard, "ControllerCombo", "filer-a");
+            Assert.False(Button(wizard, "NextButton").Enabled);
             Select(wizard, "VolumeCombo", source);
             Next(wizard);
             Destination(wizard, destination);

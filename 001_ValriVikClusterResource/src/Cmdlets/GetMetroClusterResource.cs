@@ -22,8 +22,7 @@ namespace ValriVik.ClusterResource.Cmdlets
 
         protected override void ProcessRecord()
         {
-            // With no ResourceName given, names is null and GetClusterResources will throw on
-            // Select.
+            // With no ResourceName given, names is null and every MetroCluster resource is listed.
             IEnumerable<MSCluster_Resource> results = this.GetClusterResources(this.ResourceName);
             foreach (var resource in results)
             {
@@ -37,13 +36,13 @@ namespace ValriVik.ClusterResource.Cmdlets
         /// </summary>
         internal IEnumerable<MSCluster_Resource> GetClusterResources(string[] names)
         {
-            IEnumerable<string> upperNames = names.Select(name => name.ToUpper());
+            IEnumerable<string> upperNames = names?.Select(name => name.ToUpper());
             // The type string must stay equal to MetroClusterResourceType.TypeName, or no
             // resources are found.
             IEnumerable<MSCluster_Resource> resources = _wmi.GetResourcesByType("MetroCluster Resource");
             // upperNames is a deferred query, so it is re-evaluated for every resource; duplicate
             // names still yield each resource once.
-            return resources.Where(res => upperNames.Contains(res.Name.ToUpper()));
+            return resources.Where(res => names == null || upperNames.Contains(res.Name.ToUpper()));
         }
 
         internal MetroClusterParameters GetMCParameters(MSCluster_Resource resource)

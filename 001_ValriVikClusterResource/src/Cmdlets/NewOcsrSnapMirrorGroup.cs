@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
@@ -18,7 +19,7 @@ namespace ValriVik.ClusterResource.Cmdlets
     {
         private static SnapMirrorScheduleInterpreter _scheduleInterpreter = new SnapMirrorScheduleInterpreter();
         private static StorageControllerFactory _controllerFactory = new StorageControllerFactory();
-        private Queue<SnapMirrorManagementModel.ProgressArgs> _progress = new Queue<SnapMirrorManagementModel.ProgressArgs>();
+        private ConcurrentQueue<SnapMirrorManagementModel.ProgressArgs> _progress = new ConcurrentQueue<SnapMirrorManagementModel.ProgressArgs>();
             
         [Parameter(ParameterSetName = "GetTemplate", HelpMessage = "Output a template object for configuration parameters")]
         public SwitchParameter Template { get; set; }
@@ -150,7 +151,7 @@ namespace ValriVik.ClusterResource.Cmdlets
             model.ProgressChanged += ProgressChanged;
             _completed = false;
             _exception = null;
-            _progress.Clear();
+            _progress = new ConcurrentQueue<SnapMirrorManagementModel.ProgressArgs>();
             var t = new Thread(() => CreateMirror(model));
             t.Start();
             // AutoResetEvent coalesces several Set calls into one wake-up. That is why the inner
@@ -158,9 +159,9 @@ namespace ValriVik.ClusterResource.Cmdlets
             while (!_completed)
             {
                 _reset.WaitOne();
-                while (_progress.Count > 0)
+                while (_progress.TryDequeue(out var args))
                 {
-                    WriteProgress(GetProgress(_progress.Dequeue()));
+                    WriteProgress(GetProgress(args));
                 }
             }
             // A failure on the worker thread is rethrown here as the inner exception, so the

@@ -8,7 +8,7 @@ namespace ValriVik.ClusterResource.Cmdlets
     /// Updates the private properties of an existing cluster resource and never creates one.
     /// </summary>
     [Cmdlet(VerbsCommon.Set, "MetroClusterResource")]
-    public class SetMetroClusterResource: Cmdlet
+    public class SetMetroClusterResource: PSCmdlet
     {
         #region Parameters
 
@@ -109,9 +109,11 @@ namespace ValriVik.ClusterResource.Cmdlets
                 resource.SetPrivateProperty("Primary Controller Username", cred.UserName);
                 resource.SetPrivateProperty("Primary Controller Password", encryptedPassword);
             }
-            // Written on every call, unlike the host name and credential, so omitting the switch
-            // resets the stored flag to False rather than leaving the old value.
-            resource.SetPrivateProperty("Primary Controller Require SSL", PrimaryRequireSSL.ToString());
+            // Written from piped input or a given switch; omitting the switch keeps the stored flag.
+            if (InputObject != null || MyInvocation.BoundParameters.ContainsKey("PrimaryRequireSSL"))
+            {
+                resource.SetPrivateProperty("Primary Controller Require SSL", PrimaryRequireSSL.ToString());
+            }
             
             if (!string.IsNullOrEmpty(SecondaryHostname))
             {
@@ -124,8 +126,11 @@ namespace ValriVik.ClusterResource.Cmdlets
                 resource.SetPrivateProperty("Secondary Controller Username", cred.UserName);
                 resource.SetPrivateProperty("Secondary Controller Password", encryptedPassword);
             }
-            // Same as the primary flag: an absent switch stores False and clears any earlier True.
-            resource.SetPrivateProperty("Secondary Controller Require SSL", SecondaryRequireSSL.ToString());
+            // Same as the primary flag: an absent switch keeps the stored value.
+            if (InputObject != null || MyInvocation.BoundParameters.ContainsKey("SecondaryRequireSSL"))
+            {
+                resource.SetPrivateProperty("Secondary Controller Require SSL", SecondaryRequireSSL.ToString());
+            }
             // No private property is committed until here; an exception in any earlier step leaves
             // the resource unchanged.
             resource.SaveProperties();

@@ -20,7 +20,7 @@ namespace ValriVik.ClusterResource.Cmdlets
         public PSCredential Credential { get; set; }
 
         [Parameter(Mandatory = false, ValueFromPipelineByPropertyName = true)]
-        public ManagementProtocol ManagementProtocol { get; set; }
+        public ManagementProtocol? ManagementProtocol { get; set; }
 
         [Parameter(Mandatory = false, ValueFromPipelineByPropertyName = true)]
         public string Partner { get; set; }
@@ -46,9 +46,8 @@ namespace ValriVik.ClusterResource.Cmdlets
             // An empty or missing address or partner keeps the stored value.
             if (!string.IsNullOrEmpty(ManagementAddress)) controller.ManagementAddress = ManagementAddress;
             if (!string.IsNullOrEmpty(Partner)) controller.Partner = Partner;
-            // Protocol is always assigned. When -ManagementProtocol is omitted, this writes the
-            // enum's default value over the stored protocol.
-            controller.Protocol = ManagementProtocol; 
+            // A missing protocol keeps the stored one, too.
+            if (ManagementProtocol.HasValue) controller.Protocol = ManagementProtocol.Value;
             if (Credential != null)
             {
                 // The user name and plain-text password are copied out of the credential into the

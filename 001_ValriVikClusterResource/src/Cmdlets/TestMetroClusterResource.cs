@@ -12,8 +12,8 @@ namespace ValriVik.ClusterResource.Cmdlets
     public class TestMetroClusterResource : Cmdlet
     {
         /// <summary>
-        /// Converts implicitly to bool so callers can test the object directly against the declared
-        /// bool output type.
+        /// Converts implicitly to bool for C# callers. PowerShell ignores the operator, so the
+        /// cmdlet writes the bool with these fields attached as note properties.
         /// </summary>
         public class ValidationResults
         {
@@ -44,8 +44,9 @@ namespace ValriVik.ClusterResource.Cmdlets
 
             // Validate primary controller
             var validator = new ControllerValidator(new StorageControllerFactory());
-            // PrimaryCredential is null when no username is stored, which makes this line throw.
-            NetworkCredential pUserPass = param.PrimaryCredential.GetNetworkCredential();
+            // PrimaryCredential is null when no username is stored; empty credentials then fail
+            // the validation.
+            NetworkCredential pUserPass = param.PrimaryCredential?.GetNetworkCredential() ?? new NetworkCredential();
             string errors = validator.ValidateControllerInfo(param.PrimaryHostname, pUserPass.UserName, pUserPass.Password, param.PrimaryRequireSSL);
             if (!string.IsNullOrEmpty(errors))
             {
@@ -54,7 +55,7 @@ namespace ValriVik.ClusterResource.Cmdlets
             }
 
             // Validate secondary controller
-            NetworkCredential sUserPass = param.SecondaryCredential.GetNetworkCredential();
+            NetworkCredential sUserPass = param.SecondaryCredential?.GetNetworkCredential() ?? new NetworkCredential();
             // Both controllers are always checked, so one report shows every failure at once.
             errors = validator.ValidateControllerInfo(param.SecondaryHostname, sUserPass.UserName, sUserPass.Password, param.SecondaryRequireSSL);
             if (!string.IsNullOrEmpty(errors))
@@ -63,7 +64,12 @@ namespace ValriVik.ClusterResource.Cmdlets
                 results.Successful = false;
             }
 
-            this.WriteObject(results);
+            PSObject output = new PSObject(results.Successful);
+            foreach (var field in typeof(ValidationResults).GetFields())
+            {
+                output.Properties.Add(new PSNoteProperty(field.Name, field.GetValue(results)));
+            }
+            this.WriteObject(output);
         }
 
         /// <summary>

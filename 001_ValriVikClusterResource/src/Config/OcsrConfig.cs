@@ -159,12 +159,13 @@ namespace ValriVik.ClusterResource.Config
         /// </summary>
         public Site CreateSite(string name)
         {
+            // The name is trimmed before both the duplicate check and storage, as for controllers.
+            name = name.Trim();
             foreach (Site site in _sites)
             {
-                // Duplicates are checked without regard to case or surrounding spaces, but the
-                // name is stored untrimmed. For example, " A " is rejected if "a" exists, yet a
-                // new "B " is saved with its space.
-                if (site.Name.ToLower() == name.Trim().ToLower())
+                // Duplicates are checked without regard to case. For example, " A " is rejected if
+                // "a" exists.
+                if (site.Name.ToLower() == name.ToLower())
                 {
                     throw new ApplicationException("Cannot add site " + name + ", because it already exists");
                 }

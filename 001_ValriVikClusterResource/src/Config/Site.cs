@@ -47,9 +47,8 @@ namespace ValriVik.ClusterResource.Config
         private List<string> ToList(string stringVal)
         {
             string[] arr = stringVal.Split(',');
-            // The empty check runs before Trim, so an entry made only of spaces survives as an
-            // empty string.
-            var nonEmpty = arr.Where(val => !string.IsNullOrEmpty(val)).Select(val => val.Trim());
+            // Entries are trimmed before the empty check, so one made only of spaces is dropped.
+            var nonEmpty = arr.Select(val => val.Trim()).Where(val => !string.IsNullOrEmpty(val));
             return new List<string>(nonEmpty);
         }
 

@@ -70,10 +70,18 @@ namespace ValriVik.ClusterResource.MetroCluster
 
 			_ownersSet = false;
 
-			// If the primary controller is still up, no takeover is needed.
-			if(_model.IsPrimaryControllerAlive())
+			// If the primary controller is still up, no takeover is needed; a failed check goes on
+			// to the failover path.
+			try
 			{
-				return ResourceState.Online;
+				if(_model.IsPrimaryControllerAlive())
+				{
+					return ResourceState.Online;
+				}
+			}
+			catch(Exception ex)
+			{
+				HostService.Warning("Error checking status of primary controller {0}", GetLogMessage(ex));
 			}
 
 			try
@@ -97,10 +105,18 @@ namespace ValriVik.ClusterResource.MetroCluster
 				return ResourceState.Failed;
 			}
 
+			// The EMS warning is sent before the takeover is forced; its failure never blocks it.
+			try
+			{
+				_model.SendCfodEmsWarning();
+			}
+			catch (Exception ex)
+			{
+				HostService.Warning("Error sending EMS warning :{0}", GetLogMessage(ex));
+			}
+
 			try
 			{				
-				_model.SendCfodEmsWarning();
-				// The EMS warning is sent before the takeover is forced.
 				_model.ForceTakeover();				
 			}
 			catch (Exception ex)
@@ -223,8 +239,8 @@ namespace ValriVik.ClusterResource.MetroCluster
         #endregion 
 
 		/// <summary>
-		/// Only clears the controller slots; _model is kept, so Initialize does not rebuild it
-		/// after property changes.
+		/// Clears the controller slots and _model, so Initialize rebuilds the model from the new
+		/// properties.
 		/// </summary>
 		private void Disconnect()
 		{
@@ -232,6 +248,7 @@ namespace ValriVik.ClusterResource.MetroCluster
 			{
 				_controllers[i] = null;
 			}
+			_model = null;
 		}
 
 		public override bool Initialize()

@@ -67,7 +67,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
             Icon icon = null;
             try
             {
-                var key = Registry.LocalMachine.OpenSubKey(@"Software\OnCommand\SiteRecovery");
+                using var key = Registry.LocalMachine.OpenSubKey(@"Software\OnCommand\SiteRecovery");
                 if (key == null)
                 {
                     return null;

@@ -404,7 +404,7 @@ namespace ValriVik.ClusterResource.SnapMirror
                    res.GetResourcesThisDependsOn().Count() == 0;
         }
 
-        private Resource CreateNewDiskResource(Group group, IEnumerable<string> resNames, DiskResource disk)
+        private Resource CreateNewDiskResource(Group group, List<string> resNames, DiskResource disk)
         {
             // Picks the first free name. For example, with Disk 1 and Disk 2 taken, it yields
             // "SnapMirror Disk 3".
@@ -418,6 +418,7 @@ namespace ValriVik.ClusterResource.SnapMirror
 
             SendProgress("Creating new disk resource " + name + " for lun " + disk.ControllerLunPath, 96);
             var diskRes = group.CreateResource(name, "Physical Disk");
+            resNames.Add(name);
             //  MBR signature is only 4 bytes, but clusapi lets you pretend it's a 64-bit int.  If that's what you do you'll turn it into a GUID on your own time and
             // it won't match what the disk was at cluster install
             if (disk.HostMbrSignature.HasValue && disk.HostMbrSignature.Value != 0)

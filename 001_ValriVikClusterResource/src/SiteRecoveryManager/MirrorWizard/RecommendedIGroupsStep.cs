@@ -261,6 +261,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
                 if (!node.CrossSite)
                 {
                     node.Enabled = true;
+                    node.ToolTipText = "";
                 }
             }
         }

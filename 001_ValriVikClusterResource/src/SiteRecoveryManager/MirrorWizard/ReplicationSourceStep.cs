@@ -66,9 +66,11 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
                 }
 
                 // The volumes are cleared and disabled before connecting, so a failed connection
-                // leaves nothing to select.
+                // leaves nothing to select, and Next waits for a volume of this controller.
                 VolumeCombo.Items.Clear();
                 VolumeCombo.Enabled = false;
+                EnableNext = false;
+                ButtonsUpdated();
                 // SourceController is replaced before the volumes are queried, so it refers to the
                 // new controller even if that query fails.
                 Model.SourceController = _controllerFactory.CreateController(Model.Config.GetController(ControllerCombo.Text));

@@ -51,8 +51,8 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
 
         public override WizardStepControlBase MoveNext()
         {
-            // Items were added as group names, so OfType<string> keeps every selected entry.
-            Model.DestinationIgroups = IGroupsList.SelectedItems.OfType<string>().ToList();
+            // Items were added as group names, so OfType<string> keeps every checked entry.
+            Model.DestinationIgroups = IGroupsList.CheckedItems.OfType<string>().ToList();
             ((ProgressStep)NextStep).Model = this.Model;
             return NextStep;
         }
@@ -61,8 +61,8 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
         {
             try
             {
-                // Next requires at least one selected initiator group.
-                EnableNext = (IGroupsList.SelectedItems.Count > 0);
+                // Next requires at least one checked initiator group.
+                EnableNext = (IGroupsList.CheckedItems.Count > 0);
                 ButtonsUpdated();
             }
             catch (Exception ex)
