@@ -17,8 +17,6 @@ namespace ValriVik.ClusterResource
 
         public String HostName { get; set; }
 
-        private AutoResetEvent _dnsLookupHandle = new AutoResetEvent(false);
-
         static StorageController()
         {
             DisableCertificateVerification();
@@ -58,15 +56,16 @@ namespace ValriVik.ClusterResource
 
         private void CheckHostname(string hostname)
         {
-            _dnsLookupHandle = new AutoResetEvent(false);
+            // Each lookup has its own handle, so a late callback of an earlier lookup cannot signal this one.
+            var dnsLookupHandle = new AutoResetEvent(false);
             IAsyncResult dnsRequest = null;
             dnsRequest = global::System.Net.Dns.BeginGetHostAddresses(hostname, new AsyncCallback(a =>
             {
-                lock (_dnsLookupHandle)
+                lock (dnsLookupHandle)
                 {
-                    if (!_dnsLookupHandle.SafeWaitHandle.IsClosed)
+                    if (!dnsLookupHandle.SafeWaitHandle.IsClosed)
                     {
-                        _dnsLookupHandle.Set();
+                        dnsLookupHandle.Set();
                     }
                     else
                     {
@@ -81,10 +80,10 @@ namespace ValriVik.ClusterResource
                 }
             }), null);
 
-            var result = _dnsLookupHandle.WaitOne(500); // half sec
-            lock (_dnsLookupHandle)
+            var result = dnsLookupHandle.WaitOne(500); // half sec
+            lock (dnsLookupHandle)
             {
-                _dnsLookupHandle.Close();
+                dnsLookupHandle.Close();
             }
 
             if (result)
