@@ -1,7 +1,7 @@
 # Cmdlet tests: imports the built module into pwsh and runs each cmdlet against the stand-in cluster
 # and the stand-in controllers (which must be running). Prints "N passed, N failed".
 param(
-    [string]$Module = "$PSScriptRoot/../001_ValriVikClusterResource/src/Cmdlets/bin/Debug/net48/ValriVik.ClusterResource.Cmdlets.psd1"
+    [string]$Module = "$PSScriptRoot/../ValriVik.ClusterResource/src/Cmdlets/bin/Debug/net48/ValriVik.ClusterResource.Cmdlets.psd1"
 )
 $ErrorActionPreference = 'Stop'
 Import-Module $Module

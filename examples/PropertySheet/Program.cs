@@ -1,5 +1,5 @@
 // Plays the cluster's property sheet for one resource of the stand-in cluster, the part the native
-// Cluster Administrator extension (002_part) played: the resource type's page on a tab, OK and Cancel.
+// Cluster Administrator extension (ValriVik.CR.DisksPage) played: the resource type's page on a tab, OK and Cancel.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -5,7 +5,7 @@ using ValriVik.ClusterResource;
 /// The native side of the resource DLL: hands log lines and status reports to the callbacks the
 /// resource monitor gave at Startup.
 /// </summary>
-unsafe static class Module1
+unsafe static class ResourceMonitorCallbacks
 {
     public static void WriteToClusterLog(void* hResourceHandle, ResourceLogLevel level, string message)
     {

@@ -62,7 +62,7 @@ unsafe class ResourceHostService : IResourceHostService
         outputString = String.Format(logFormat, args);
         Trace.WriteLine(outputString);
         // The same text goes to the trace output and the cluster log for this resource handle.
-        Module1.WriteToClusterLog(hResourceHandleIn, level, outputString);       
+        ResourceMonitorCallbacks.WriteToClusterLog(hResourceHandleIn, level, outputString);       
     }
 
     public void Log(ResourceLogLevel level, string eventFormat, params object[] Args)
@@ -98,7 +98,7 @@ unsafe class ResourceHostService : IResourceHostService
         ResApi.RESOURCE_STATUS status = new ResApi.RESOURCE_STATUS();
         status.ResourceState = (ValriVik.HostUtilities.ClusApi.CLUSTER_RESOURCE_STATE)state;
         status.CheckPoint = (uint)checkPoint;
-        return (ResourceExitState)Module1.SetResourceStatus(_hResourceHandle, &status);
+        return (ResourceExitState)ResourceMonitorCallbacks.SetResourceStatus(_hResourceHandle, &status);
     }
 
     void* _hResourceHandle;

@@ -30,7 +30,7 @@ namespace ValriVik.ClusterResource
         private const uint CLUSPROP_SYNTAX_LIST_VALUE_DWORD = 0x00010002;
 
         /// <summary>
-        /// The monitor's callbacks, which ResourceHostService reaches through Module1.
+        /// The monitor's callbacks, which ResourceHostService reaches through ResourceMonitorCallbacks.
         /// </summary>
         internal static ResApi.PSET_RESOURCE_STATUS_ROUTINE SetResourceStatusRoutine;
         internal static ResApi.PLOG_EVENT_ROUTINE LogEventRoutine;
