@@ -10,7 +10,6 @@ unsafe class ResourceHostService : IResourceHostService
     /// <param name="hResourceHandleIn">Handle to resource</param>
     public ResourceHostService(void* hResourceHandleIn, string resName, string resTypeName)
     {
-        Exception e = null;
         string singleLogName = null;
 
         _hResourceHandle = hResourceHandleIn;
@@ -40,10 +39,8 @@ unsafe class ResourceHostService : IResourceHostService
 
         catch (Exception ex)
         {
-            e = ex;
-
             Trace.WriteLine("Unable to create event source: " + CLUSTER_LOG_NAME + " - " + resTypeName);
-            Trace.WriteLine("Exception " + e.ToString());
+            Trace.WriteLine("Exception " + ex.ToString());
         }
     }
 
@@ -57,9 +54,8 @@ unsafe class ResourceHostService : IResourceHostService
     /// <param name="args">Logging arguments</param>
     public static void Log(void* hResourceHandleIn, ResourceLogLevel level, string logFormat, params object[] args)
     {
-        string outputString = null;
         // Throws FormatException when the placeholders in logFormat exceed the supplied args.
-        outputString = String.Format(logFormat, args);
+        string outputString = String.Format(logFormat, args);
         Trace.WriteLine(outputString);
         // The same text goes to the trace output and the cluster log for this resource handle.
         ResourceMonitorCallbacks.WriteToClusterLog(hResourceHandleIn, level, outputString);       
