@@ -10,25 +10,25 @@ using MFCMIFC80;
 using Microsoft.VisualC;
 using ATL;
 
-internal partial class Module1 {
+internal partial class DisksPageModule {
     [FixedAddressValueType]
     internal static a.br firstModuleEntry;
     [FixedAddressValueType]
     internal static a.br secondModuleEntry;
     [FixedAddressValueType]
-    internal static b.Progress.State initState;
+    internal static CrtImplementationDetails.Progress.State initState;
     [FixedAddressValueType]
     internal static bool initialized;
     [FixedAddressValueType]
-    internal static b.Progress.State nativeInitState;
+    internal static CrtImplementationDetails.Progress.State nativeInitState;
     [FixedAddressValueType]
-    internal static b.Progress.State vtableInitState;
+    internal static CrtImplementationDetails.Progress.State vtableInitState;
     [FixedAddressValueType]
     internal static int domainUninitialized;
     [FixedAddressValueType]
     internal static int domainInitialized;
     [FixedAddressValueType]
-    internal static b.Progress.State perAppDomainInitState;
+    internal static CrtImplementationDetails.Progress.State perAppDomainInitState;
     [FixedAddressValueType]
     internal static ulong __exit_list_size_app_domain;
     [FixedAddressValueType]
@@ -43,22 +43,22 @@ internal partial class Module1 {
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe char* GetStringBuffer(ATL.ai* p0);
+    public static extern unsafe char* GetStringBuffer(ATL.CSimpleStringT* p0);
 
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe ATL.ac* CStringConstruct(ATL.ac* p0);
+    public static extern unsafe ATL.CStringT* CStringConstruct(ATL.CStringT* p0);
 
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void CStringDestruct(ATL.ac* p0);
+    public static extern unsafe void CStringDestruct(ATL.CStringT* p0);
 
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int CStringLoadString(ATL.ac* p0, uint p1);
+    public static extern unsafe int CStringLoadString(ATL.CStringT* p0, uint p1);
 
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -362,12 +362,12 @@ internal partial class Module1 {
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe ATL.ac* CStringConstruct(ATL.ac* p0, ATL.ac* p1);
+    public static extern unsafe ATL.CStringT* CStringConstruct(ATL.CStringT* p0, ATL.CStringT* p1);
 
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe ATL.ac* CStringAssign(ATL.ac* p0, char* p1);
+    public static extern unsafe ATL.CStringT* CStringAssign(ATL.CStringT* p0, char* p1);
 
     [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -810,7 +810,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* GetBasePageMessageMap(CBasePropertyPage* page) {
-        return aci();
+        return GetBasePageThisMessageMap();
     }
 
     internal static unsafe ValriVik.ClusterResource.IResourceType GetResourceType(msclr.co* root) {
@@ -844,7 +844,7 @@ internal partial class Module1 {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         // Nothing happens when the same object is assigned again. Otherwise, the old target is
         // disposed if it supports IDisposable, so the root owns whatever it holds.
-        if (handle.Target != (object)_new_ptr) {
+        if (handle.Target != _new_ptr) {
             if (handle.Target != null) {
                 IDisposable disposable = handle.Target as IDisposable;
                 if (disposable != null) {
@@ -909,7 +909,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void ModuleTerm(ATL.af* module) {
-        aeh((ATL.CAtlModule*)module);
+        AtlModuleTerm((ATL.CAtlModule*)module);
     }
 
     internal static unsafe int SetStringValue(ATL.CRegKey* key, char* pszValueName, char* pszValue, uint dwType) {
@@ -924,11 +924,11 @@ internal partial class Module1 {
     internal static unsafe int RegisterProgId(char* lpszCLSID, char* lpszProgID, char* lpszUserDesc) {
         // The last argument selects the mode: 0 registers a plain ProgID with no current-version
         // ID, and 1 the version-independent one.
-        return afc(lpszCLSID, lpszProgID, null, lpszUserDesc, 0);
+        return RegisterProgIdHelper(lpszCLSID, lpszProgID, null, lpszUserDesc, 0);
     }
 
     internal static unsafe int RegisterVersionIndependentProgId(char* lpszCLSID, char* lpszVerIndProgID, char* lpszCurVerProgID, char* lpszUserDesc) {
-        return afc(lpszCLSID, lpszVerIndProgID, lpszCurVerProgID, lpszUserDesc, 1);
+        return RegisterProgIdHelper(lpszCLSID, lpszVerIndProgID, lpszCurVerProgID, lpszUserDesc, 1);
     }
 
     internal static unsafe ATL._ATL_CATMAP_ENTRY* GetCategoryMap() {
@@ -950,7 +950,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void ExtObjectDestruct(ATL.cu* obj) {
-        ada((CExtObject*)obj);
+        CExtObjectDestruct((CExtObject*)obj);
     }
 
     internal static unsafe int NIStringCompareW(char* pcwszString1In, char* pcwszString2In, ulong cchIn) {
@@ -1004,7 +1004,7 @@ internal partial class Module1 {
                 status = 5078u;
             }
         } else {
-            status = ahs(key, pClsidIn);
+            status = RegisterExtensionInKey(key, pClsidIn);
             // The key is closed whatever status the helper returned.
             ClusterRegCloseKey(key);
         }
@@ -1020,7 +1020,7 @@ internal partial class Module1 {
                 status = 5078u;
             }
         } else {
-            status = aht(key, pClsidIn);
+            status = UnregisterExtensionInKey(key, pClsidIn);
             ClusterRegCloseKey(key);
         }
         return status;
@@ -1035,7 +1035,7 @@ internal partial class Module1 {
         CValriVikParamsPage* page;
         try {
             if (memory != null) {
-                page = aid(memory);
+                page = ParamsPageConstruct(memory);
             } else {
                 page = null;
             }
@@ -1049,10 +1049,10 @@ internal partial class Module1 {
     }
 
     internal static unsafe CRuntimeClass* GetParamsPageRuntimeClass() {
-        return acf();
+        return GetParamsPageThisClass();
     }
 
-    internal static unsafe void WinFormsControlDestruct(Microsoft.VisualC.MFC.cz* control) {
+    internal static unsafe void WinFormsControlDestruct(Microsoft.VisualC.MFC.CWinFormsControl* control) {
         CWndDestruct((CWnd*)control);
     }
 
@@ -1081,7 +1081,7 @@ internal partial class Module1 {
         // This follows the same ownership rule as SetResourceType: replacing the dictionary
         // disposes the old one if it is disposable, and reassigning the same instance leaves it
         // alone.
-        if (handle.Target != (object)_new_ptr) {
+        if (handle.Target != _new_ptr) {
             if (handle.Target != null) {
                 IDisposable disposable = handle.Target as IDisposable;
                 if (disposable != null) {
@@ -1145,31 +1145,31 @@ internal partial class Module1 {
     }
 
     internal static void ResetInitState() {
-        initState = b.Progress.State.NotStarted;
+        initState = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
     internal static void ResetVtableInitState() {
-        vtableInitState = b.Progress.State.NotStarted;
+        vtableInitState = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
     internal static void ResetPerAppDomainInitState() {
-        perAppDomainInitState = b.Progress.State.NotStarted;
+        perAppDomainInitState = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
     internal static void ResetNativeInitState() {
-        nativeInitState = b.Progress.State.NotStarted;
+        nativeInitState = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
-    internal static unsafe void InitializeDefaultAppDomain(b.LanguageSupport* support) {
+    internal static unsafe void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* support) {
         // The message is stored before the step it describes, so a failure in that step reports
         // this text.
-        GcRootAssign((de*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        ajk();
+        GcRootAssign((StringGcRoot*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        InitializeDefaultAppDomainCore();
     }
 
     [DebuggerStepThrough]
-    internal static unsafe void InitializeUninitializer(b.LanguageSupport* support) {
-        GcRootAssign((de*)support, "The C++ module failed to load during registration for the unload events.\n");
+    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* support) {
+        GcRootAssign((StringGcRoot*)support, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new EventHandler(DomainUnload));
     }
 
@@ -1200,7 +1200,7 @@ internal partial class Module1 {
         if (domainInitialized != 0 && Interlocked.Exchange(ref domainUninitialized, 1) == 0) {
             // The shared counter drops for every domain that unloads, and only the domain that
             // takes it to zero runs the process-wide step below.
-            bool lastDomain = Interlocked.Decrement(ref aak) == 0;
+            bool lastDomain = Interlocked.Decrement(ref allDomainsCount) == 0;
             _app_exit_callback();
             if (lastDomain) {
                 akb();
@@ -1210,11 +1210,11 @@ internal partial class Module1 {
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [DebuggerStepThrough]
-    internal static unsafe void Cleanup(b.LanguageSupport* support, Exception innerException) {
+    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* support, Exception innerException) {
         try {
             // This undoes the increment made in Initialize, so the count stays balanced when
             // loading fails partway.
-            bool lastDomain = Interlocked.Decrement(ref aak) == 0;
+            bool lastDomain = Interlocked.Decrement(ref allDomainsCount) == 0;
             UninitializeAppDomain();
             if (lastDomain) {
                 akb();
@@ -1228,7 +1228,7 @@ internal partial class Module1 {
 
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void Initialize(b.LanguageSupport* support) {
+    internal static unsafe void Initialize(CrtImplementationDetails.LanguageSupport* support) {
         // Cleanup is only valid once the counter has been raised, and this flag records whether
         // that happened.
         bool counted = false;
@@ -1236,43 +1236,43 @@ internal partial class Module1 {
         try {
             // The message held in the root is what gets reported if loading fails from here on;
             // later steps overwrite it with more specific text.
-            GcRootAssign((de*)support, "The C++ module failed to load.\n");
+            GcRootAssign((StringGcRoot*)support, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             // The empty try with the increment in the finally keeps the increment from being cut
             // off by an asynchronous abort. Inside the constrained region, the counter and the
             // flag are therefore set together or not at all.
             try {
             } finally {
-                Interlocked.Increment(ref aak);
+                Interlocked.Increment(ref allDomainsCount);
                 counted = true;
             }
-            ajy(support);
+            InitializeCore(support);
         } catch (Exception ex) {
             if (counted) {
                 Cleanup(support, ex);
             }
             // The load failure is always rethrown after cleanup, carrying the last message stored
             // in the root.
-            ThrowModuleLoadException(GcRootGet((de*)support), ex);
+            ThrowModuleLoadException(GcRootGet((StringGcRoot*)support), ex);
         } catch {
             if (counted) {
                 Cleanup(support, null);
             }
-            ThrowModuleLoadException(GcRootGet((de*)support), null);
+            ThrowModuleLoadException(GcRootGet((StringGcRoot*)support), null);
         }
     }
 
-    internal static unsafe b.LanguageSupport* LanguageSupportConstruct(b.LanguageSupport* support) {
-        GcRootConstruct((de*)support);
+    internal static unsafe CrtImplementationDetails.LanguageSupport* LanguageSupportConstruct(CrtImplementationDetails.LanguageSupport* support) {
+        GcRootConstruct((StringGcRoot*)support);
         return support;
     }
 
-    internal static unsafe void LanguageSupportDestruct(b.LanguageSupport* support) {
-        FreeGcHandle((de*)support);
+    internal static unsafe void LanguageSupportDestruct(CrtImplementationDetails.LanguageSupport* support) {
+        FreeGcHandle((StringGcRoot*)support);
     }
 
     [DebuggerStepThrough]
-    internal static unsafe de* GcRootConstruct(de* root) {
+    internal static unsafe StringGcRoot* GcRootConstruct(StringGcRoot* root) {
         // The handle is allocated with no target, so every later Assign or Get needs this to have
         // run first. The raw handle value is stored in the first pointer-sized field of the root.
         IntPtr handle = (IntPtr)GCHandle.Alloc(null);
@@ -1281,7 +1281,7 @@ internal partial class Module1 {
     }
 
     [DebuggerStepThrough]
-    internal static unsafe void FreeGcHandle(de* root) {
+    internal static unsafe void FreeGcHandle(StringGcRoot* root) {
         // The handle is freed and the field zeroed. Using the same root again after this is
         // invalid, and freeing it twice would hit a zero handle.
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
@@ -1290,13 +1290,13 @@ internal partial class Module1 {
     }
 
     [DebuggerStepThrough]
-    internal static unsafe de* GcRootAssign(de* root, string t) {
+    internal static unsafe StringGcRoot* GcRootAssign(StringGcRoot* root, string t) {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         handle.Target = t;
         return root;
     }
 
-    internal static unsafe string GcRootGet(de* root) {
+    internal static unsafe string GcRootGet(StringGcRoot* root) {
         GCHandle handle = (GCHandle)new IntPtr(*(long*)root);
         // The cast assumes that only strings are ever stored in this root.
         return (string)handle.Target;
@@ -1315,7 +1315,7 @@ internal partial class Module1 {
     [DebuggerStepThrough]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsLockInitialized() {
-        return ako() != null;
+        return GetLockObject() != null;
     }
 
     [DebuggerStepThrough]
@@ -1325,7 +1325,7 @@ internal partial class Module1 {
         if (!IsLockInitialized()) {
             object lockObject = new object();
             lockHandle = null;
-            akn(lockObject);
+            SetLockObject(lockObject);
             lockRefCount = 0;
         }
         lockRefCount = lockRefCount + 1;
@@ -1338,7 +1338,7 @@ internal partial class Module1 {
         // Enter and exit do nothing and return false if the lock was never created. Callers must
         // use the return value to pair them.
         if (IsLockInitialized()) {
-            Monitor.Enter(ako());
+            Monitor.Enter(GetLockObject());
             entered = true;
         }
         return entered;
@@ -1349,7 +1349,7 @@ internal partial class Module1 {
     internal static bool ExitLock() {
         bool exited = false;
         if (IsLockInitialized()) {
-            Monitor.Exit(ako());
+            Monitor.Exit(GetLockObject());
             exited = true;
         }
         return exited;
@@ -1368,7 +1368,7 @@ internal partial class Module1 {
         // zero and the release never runs.
         lockRefCount = lockRefCount - 1;
         if (lockRefCount == 0) {
-            akp();
+            DestroyLock();
         }
     }
 
@@ -1382,9 +1382,9 @@ internal partial class Module1 {
             // The list starts with room for 32 entries in 256 bytes (32 × 8-byte pointers). Only
             // the encoded pointer is stored, and begin and end start equal, which means the list
             // is empty.
-            aav = (delegate*<void>*)_encode_pointer(memory.ToPointer());
-            aaw = aav;
-            aau = 32ul;
+            __onexitbegin_m = (delegate*<void>*)_encode_pointer(memory.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32ul;
             result = 1;
         }
         return result;
@@ -1405,7 +1405,7 @@ internal partial class Module1 {
 
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle() {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]
