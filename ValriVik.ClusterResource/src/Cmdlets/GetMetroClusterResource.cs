@@ -88,19 +88,17 @@ namespace ValriVik.ClusterResource.Cmdlets
 
             // An empty stored password is passed through as empty instead of being decrypted.
             string passClear = encryptedPass != "" ? this.crypto.ToClearText(encryptedPass) : "";
-            System.Security.SecureString passSecure = GetSecureString(passClear);
-            return new PSCredential(user, passSecure);
+            return new PSCredential(user, GetSecureString(passClear));
 
         }
 
         private static System.Security.SecureString GetSecureString(string passClear)
         {
             var secureString = new System.Security.SecureString();
-            string str = passClear ?? "";
-            for (int i = 0; i < str.Length; i++)
+            string clearText = passClear ?? "";
+            for (int i = 0; i < clearText.Length; i++)
             {
-                char c = str[i];
-                secureString.AppendChar(c);
+                secureString.AppendChar(clearText[i]);
             }
             // Read-only so the credential's password cannot be altered after it is built.
             secureString.MakeReadOnly();

@@ -152,8 +152,8 @@ namespace ValriVik.ClusterResource.Cmdlets
             _completed = false;
             _exception = null;
             _progress = new ConcurrentQueue<SnapMirrorManagementModel.ProgressArgs>();
-            var t = new Thread(() => CreateMirror(model));
-            t.Start();
+            var workerThread = new Thread(() => CreateMirror(model));
+            workerThread.Start();
             // AutoResetEvent coalesces several Set calls into one wake-up. That is why the inner
             // loop drains the whole queue each time instead of reading one item.
             while (!_completed)

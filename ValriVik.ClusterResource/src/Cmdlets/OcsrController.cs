@@ -35,13 +35,13 @@ namespace ValriVik.ClusterResource.Cmdlets
         /// The SecureString is made read-only so the credential holder cannot change it afterwards.
         /// </summary>
         static SecureString getSecureString(string passClear) {
-            SecureString ss = new SecureString();
+            SecureString secureString = new SecureString();
             foreach (char c in passClear ?? "")
             {
-                ss.AppendChar(c);
+                secureString.AppendChar(c);
             }
-            ss.MakeReadOnly();
-            return ss;
+            secureString.MakeReadOnly();
+            return secureString;
         }
     }
 

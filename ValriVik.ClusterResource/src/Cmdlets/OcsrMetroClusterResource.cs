@@ -45,9 +45,9 @@ namespace ValriVik.ClusterResource.Cmdlets
         /// </summary>
         private bool GetBoolValue(ClusterProperty prop, bool defaultValue=false)
         {
-            var v = prop.Value.ToString().ToLower();
-            if (string.IsNullOrEmpty(v)) return defaultValue;
-            return v.StartsWith("t") || v.StartsWith("y");
+            var value = prop.Value.ToString().ToLower();
+            if (string.IsNullOrEmpty(value)) return defaultValue;
+            return value.StartsWith("t") || value.StartsWith("y");
         }
     }
 }

@@ -36,20 +36,20 @@ namespace ValriVik.ClusterResource.Cmdlets
 
         private void LoadValueFromProperty(ClusterProperty prop)
         {
-            string v = prop.Value.ToString();
+            string value = prop.Value.ToString();
             switch (prop.Name)
             {
                 case "StoragePath1":
-                    this.SnapMirrorLocation1 = v;
+                    this.SnapMirrorLocation1 = value;
                     break;
                 case "StoragePath2":
-                    this.SnapMirrorLocation2 = v;
+                    this.SnapMirrorLocation2 = value;
                     break;
                 case "RPOMinutes":
-                    this.RpoMinutes = Convert.ToInt32(v);
+                    this.RpoMinutes = Convert.ToInt32(value);
                     break;
                 case "Schedule":
-                    this.SnapMirrorSchedule = v;
+                    this.SnapMirrorSchedule = value;
                     break;
                 case "SetPreferredOwners":
                     SetPreferredOwners = GetBoolValue(prop);
@@ -62,9 +62,9 @@ namespace ValriVik.ClusterResource.Cmdlets
         /// </summary>
         private bool GetBoolValue(ClusterProperty prop, bool defaultValue = false)
         {
-            var v = prop.Value.ToString().ToLower();
-            if (string.IsNullOrEmpty(v)) return defaultValue;
-            return v.StartsWith("t") || v.StartsWith("y");
+            var value = prop.Value.ToString().ToLower();
+            if (string.IsNullOrEmpty(value)) return defaultValue;
+            return value.StartsWith("t") || value.StartsWith("y");
         }
     }
 }

@@ -52,9 +52,9 @@ namespace ValriVik.ClusterResource.Cmdlets
             {
                 // The user name and plain-text password are copied out of the credential into the
                 // config entry.
-                var password = Credential.GetNetworkCredential();
-                controller.User = password.UserName;
-                controller.Password = password.Password;
+                var networkCredential = Credential.GetNetworkCredential();
+                controller.User = networkCredential.UserName;
+                controller.Password = networkCredential.Password;
             }
 
             WriteObject(new OcsrController(controller));
