@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Microsoft.ManagementConsole;
 using System.Linq;
 using System.Management.Automation;
-using ValriVik.PowerShell.SnapIns.Cmdlet;
 using ValriVik.ClusterResource.Config;
 using ValriVik.HostUtilities.ClusApi;
 using ValriVik.ClusterResource;

@@ -6,7 +6,6 @@ using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
 using System.Linq;
 using System.Management.Automation;
-using ValriVik.PowerShell.SnapIns.Cmdlet;
 using ValriVik.ClusterResource.Config;
 using ValriVik.HostUtilities.ClusApi;
 using ValriVik.ClusterResource;

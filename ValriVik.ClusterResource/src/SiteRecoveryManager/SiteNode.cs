@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using ValriVik.ClusterResource.Config;
-using ValriVik.ClusterResource.Properties;
-using ValriVik.ClusterResource.Views;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
 using System.Text;

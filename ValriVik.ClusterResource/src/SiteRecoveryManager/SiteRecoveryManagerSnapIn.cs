@@ -4,8 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using ValriVik.ClusterResource.Config;
-using ValriVik.ClusterResource.Properties;
-using ValriVik.ClusterResource.Views;
 using Microsoft.ManagementConsole;
 using Microsoft.Win32;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ValriVik.ClusterResource.Views;
 
 namespace ValriVik.ClusterResource.SnapMirror
 {
