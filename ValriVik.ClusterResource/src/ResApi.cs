@@ -11,7 +11,7 @@ namespace ValriVik.ClusterResource
     /// </summary>
     public static class ResApi
     {
-        #region Imported resutil.dll and kernel32.dll functions
+        #region Imported resutils.dll and kernel32.dll functions
 
         /// <summary>
         /// This lets the caller set the thread's last-error value before returning to native code.

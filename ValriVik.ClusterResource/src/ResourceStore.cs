@@ -70,8 +70,7 @@ namespace ValriVik.ClusterResource {
 	    ResApi.PSET_RESOURCE_STATUS_ROUTINE pSetResourceStatus = (ResApi.PSET_RESOURCE_STATUS_ROUTINE)Marshal.GetDelegateForFunctionPointer(setStatusRoutine, typeof(ResApi.PSET_RESOURCE_STATUS_ROUTINE));
 	    ResApi.PLOG_EVENT_ROUTINE pLogEvent = (ResApi.PLOG_EVENT_ROUTINE)Marshal.GetDelegateForFunctionPointer(logRoutine, typeof(ResApi.PLOG_EVENT_ROUTINE));
 	    Trace.WriteLine("Created log & status delegates");
-	    ResourceHarness resource = new ResourceHarness(type, pSetResourceStatus, pLogEvent);
-	    return resource;
+	    return new ResourceHarness(type, pSetResourceStatus, pLogEvent);
 	}
 
 	public IEnumerable<string> GetResourceTypeNames() {

@@ -28,7 +28,6 @@ namespace ValriVik.ClusterResource
         {
             HostName = hostname;
             _credentials = new OntapiCredential(username, password);
-            ;
             PreferredProtocol = protocol;
         }
 
@@ -158,11 +157,10 @@ namespace ValriVik.ClusterResource
 
         private string GetConnectionErrorMessage()
         {
-            var message = string.Format("Could not connect to {0} on port {1} for protocol {2}.",
+            return string.Format("Could not connect to {0} on port {1} for protocol {2}.",
                 _controller.Name,
                 _controller.Port,
                 _controller.Protocol);
-            return message;
         }
 
         internal virtual T _TryHttp<T>(NaApi<T> api)
@@ -185,7 +183,7 @@ namespace ValriVik.ClusterResource
         {
             // Force .NET to accept self-signed certificates (issue 340)
             global::System.Net.ServicePointManager.ServerCertificateValidationCallback
-                = delegate(Object obj,
+                = delegate(Object sender,
                            System.Security.Cryptography.X509Certificates.X509Certificate certificate,
                            System.Security.Cryptography.X509Certificates.X509Chain chain,
                            System.Net.Security.SslPolicyErrors errors)
@@ -196,11 +194,11 @@ namespace ValriVik.ClusterResource
 
         public string GetOption(string optionName)
         {
-            NetApp.Ontapi.Filer.Options.OptionsGet o = new NetApp.Ontapi.Filer.Options.OptionsGet();
-            o.Name = optionName;
+            NetApp.Ontapi.Filer.Options.OptionsGet request = new NetApp.Ontapi.Filer.Options.OptionsGet();
+            request.Name = optionName;
 
-            NetApp.Ontapi.Filer.Options.OptionsGetResult r = this.Invoke(o);
-            return r.Value;
+            NetApp.Ontapi.Filer.Options.OptionsGetResult result = this.Invoke(request);
+            return result.Value;
         }
 
 

@@ -57,7 +57,7 @@ namespace ValriVik.ClusterResource {
 	    // Cluster Properties
 	    usage.WindowsVersion = System.Environment.OSVersion.Version.ToString();
 	    // The cluster name goes out only as a hash, never as plain text.
-	    usage.ClusterId = UsageReporter.ClusterName(clus);
+	    usage.ClusterId = UsageReporter.ClusterId(clus);
 	    usage.ClusterNodeCount = clus.GetNodeNames().Count();
 
 	    // Resource Properties
@@ -116,16 +116,15 @@ namespace ValriVik.ClusterResource {
 	/// String.GetHashCode is not guaranteed stable across runtimes or processes, so the same name
 	/// can yield different ids elsewhere.
 	/// </summary>
-	private static string ClusterName(Cluster cluster) {
+	private static string ClusterId(Cluster cluster) {
 	    string domain = System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().DomainName;
 	    string cname = cluster.GetClusterName();
 	    // With domain "corp.local" and cluster "c1" the hashed text is "corp.local.c1"; with no
 	    // domain it is just "c1".
-	    string hostname = (String.IsNullOrEmpty(domain) ? "" : domain + ".") + cname;
+	    string qualifiedName = (String.IsNullOrEmpty(domain) ? "" : domain + ".") + cname;
 	    // Formatted as uppercase hex of the 32-bit hash, e.g. 255 becomes "FF" and -1 becomes
 	    // "FFFFFFFF".
-	    string clusId = hostname.GetHashCode().ToString("X");
-	    return clusId;
+	    return qualifiedName.GetHashCode().ToString("X");
 	}
 	
     }

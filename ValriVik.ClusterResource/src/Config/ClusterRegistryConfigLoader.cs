@@ -36,8 +36,7 @@ namespace ValriVik.ClusterResource.Config
             }
 
             // parse the OCSR configuration
-            OcsrConfig config = new OcsrConfig(ocsrNode);
-            return config;
+            return new OcsrConfig(ocsrNode);
         }
 
         /// <summary>
@@ -53,12 +52,11 @@ namespace ValriVik.ClusterResource.Config
             {
                 throw new ApplicationException("The cluster is not started or configured");
             }
-            ClusterRegistryKey rootNode = cluster.OpenRegistryKey();
-            ClusterRegistryNode ocsrNode = new ClusterRegistryNode(rootNode);
+            ClusterRegistryKey rootKey = cluster.OpenRegistryKey();
+            ClusterRegistryNode rootNode = new ClusterRegistryNode(rootKey);
 
             // OpenChildNode returns null only when the key is not found.
-            IConfigNode childNode = ocsrNode.OpenChildNode(OcsrConfig.OCSR_KEYNAME);
-            return childNode;
+            return rootNode.OpenChildNode(OcsrConfig.OCSR_KEYNAME);
         }
 
         /// <summary>
@@ -72,11 +70,10 @@ namespace ValriVik.ClusterResource.Config
             {
                 throw new ApplicationException("The cluster is not started or configured");
             }
-            ClusterRegistryKey rootNode = cluster.OpenRegistryKey();
-            ClusterRegistryNode ocsrNode = new ClusterRegistryNode(rootNode);
+            ClusterRegistryKey rootKey = cluster.OpenRegistryKey();
+            ClusterRegistryNode rootNode = new ClusterRegistryNode(rootKey);
 
-            IConfigNode childNode = ocsrNode.CreateOrOpenChildNode(OcsrConfig.OCSR_KEYNAME);
-            return childNode;
+            return rootNode.CreateOrOpenChildNode(OcsrConfig.OCSR_KEYNAME);
         }
     }
 }

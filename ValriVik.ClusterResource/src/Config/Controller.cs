@@ -42,20 +42,20 @@ namespace ValriVik.ClusterResource.Config
             _configNode = controllerNode;
             Name = name;
 
-            foreach (KeyValuePair<string, string> value in _configNode.GetValues())
+            foreach (KeyValuePair<string, string> kvp in _configNode.GetValues())
             {
                 // Key names are matched after trimming and lowercasing, so stored keys in any
                 // casing still load. Unknown keys are ignored.
-                switch (value.Key.Trim().ToLower())
+                switch (kvp.Key.Trim().ToLower())
                 {
                     case USER_KEY:
-                        _user = value.Value;
+                        _user = kvp.Value;
                         break;
                     case PASS_KEY:
                         try
                         {
                             // Passwords are stored encrypted and held here in clear text.
-                            _password = _crypto.ToClearText(value.Value);
+                            _password = _crypto.ToClearText(kvp.Value);
                         }
                         catch (FormatException)
                         {
@@ -63,29 +63,29 @@ namespace ValriVik.ClusterResource.Config
                         }
                         break;
                     case PARTNER_KEY:
-                        _partner = value.Value;
+                        _partner = kvp.Value;
                         break;
                     case MGMT_ADDRESS_KEY:
-                        _managementAddress = value.Value;
+                        _managementAddress = kvp.Value;
                         break;
                     case PROTOCOL_KEY:
-                        _protocol = ParseProtocol(value.Value);
+                        _protocol = ParseProtocol(kvp.Value);
                         break;
                     case CLUSTER_UP_TIMESTAMP_KEY:
                         // The timestamp is written with "G" in the current culture and parsed back
                         // the same way. A value that cannot be parsed becomes MinValue rather than
                         // failing the load.
-                        if (!DateTime.TryParse(value.Value, out _clusterUpTimestamp))
+                        if (!DateTime.TryParse(kvp.Value, out _clusterUpTimestamp))
                         {
                             _clusterUpTimestamp = DateTime.MinValue;
                         }
                         break;
                     case CONTROLLER_TYPE_KEY:
                         // An unrecognised connection type falls back to the enum default.
-                        _controllerType = ParseConnectionType(value.Value);
+                        _controllerType = ParseConnectionType(kvp.Value);
                         break;
                     case VPARENT_KEY:
-                        _vParent = value.Value;
+                        _vParent = kvp.Value;
                         break;
                 }
             }

@@ -56,28 +56,28 @@ namespace ValriVik.ClusterResource.Config
                 _sites.Add(new Site(key, _sitesNode.OpenChildNode(key)));
             }
 
-            foreach (KeyValuePair<string, string> value in _ocsrNode.GetValues())
+            foreach (KeyValuePair<string, string> kvp in _ocsrNode.GetValues())
             {
-                switch (value.Key.Trim().ToLower())
+                switch (kvp.Key.Trim().ToLower())
                 {
                     case METROCLUSTER_RPO_KEY:
                         // A missing or invalid RPO leaves int.MaxValue. Callers read that as
                         // having no limit on the interval.
-                        if (!int.TryParse(value.Value.ToString(), out _metroClusterRpoMinutes))
+                        if (!int.TryParse(kvp.Value.ToString(), out _metroClusterRpoMinutes))
                         {
                             _metroClusterRpoMinutes = int.MaxValue;
                         }
                         break;
 
                     case USAGE_TIMESTAMP_KEY:
-                        if (!DateTime.TryParse(value.Value, out _usageReportTimestamp))
+                        if (!DateTime.TryParse(kvp.Value, out _usageReportTimestamp))
                         {
                             _usageReportTimestamp = DateTime.MinValue;
                         }
                         break;
 
                     case USAGE_DATA_KEY:
-                        _usageData = value.Value.ToString();
+                        _usageData = kvp.Value.ToString();
                         break;
                 }
             }

@@ -30,10 +30,10 @@ namespace ValriVik.ClusterResource.Config
                     case NODES_KEY:
                         // The stored value is a comma-separated list. For example, "n1, ,n2,"
                         // gives ["n1","n2"].
-                        _nodes = ToList(kvp.Value.ToString());
+                        _nodes = ToList(kvp.Value);
                         break;
                     case CONTROLLERS_KEY:
-                        _controllers = ToList(kvp.Value.ToString());
+                        _controllers = ToList(kvp.Value);
                         break;
                 }
             }
@@ -109,17 +109,17 @@ namespace ValriVik.ClusterResource.Config
         /// <summary>
         /// Adds a controller to the list of controllers
         /// </summary>
-        public void AddController(string Controller)
+        public void AddController(string controller)
         {
-            AddItem(_controllers, CONTROLLERS_KEY, Controller);
+            AddItem(_controllers, CONTROLLERS_KEY, controller);
         }
 
         /// <summary>
         /// Removes a controller from the list of controllers
         /// </summary>
-        public void RemoveController(string Controller)
+        public void RemoveController(string controller)
         {
-            RemoveItem(_controllers, CONTROLLERS_KEY, Controller);
+            RemoveItem(_controllers, CONTROLLERS_KEY, controller);
         }
 
         private void RemoveItem(IList<string> values, string key, string item)

@@ -150,7 +150,7 @@ namespace ValriVik.ClusterResource.Zapi
         /// <summary>
         /// Returns the size of the named volume as a long.
         /// </summary>
-        long GetVolumeSize(String p);
+        long GetVolumeSize(String volName);
         IList<VolumeInfo> GetVolumes();
     }
     #endregion

@@ -21,14 +21,14 @@ namespace ValriVik.ClusterResource.Zapi {
 	    message.AppVersion = GetType().Assembly.GetName().Version.ToString();
 	    // AutoSupport is explicitly false, so these messages are logged without requesting an
 	    // AutoSupport.
-	    message.AutoSupport = new Nullable<bool>(false);
+	    message.AutoSupport = false;
 	    message.Category = category;
 	    message.ComputerName = Dns.GetHostName();
 	    message.EventDescription = description;
-	    message.EventId = new Nullable<long>(EventId);
+	    message.EventId = EventId;
 	    message.EventSource = "OCSR for Microsoft";
 	    // The log level goes out as the numeric value of the enum.
-	    message.LogLevel = new Nullable<long>((long)LogLevel);
+	    message.LogLevel = (long)LogLevel;
 	    _controller.Invoke<EmsAutosupportLogResult>(message);
 	}
 

@@ -100,7 +100,7 @@ namespace ValriVik.ClusterResource.Zapi
             // The configured rate is divided by 1024 before sending, e.g. 2097152 becomes 2048;
             // zero, negative or null leaves the rate unset.
             if ((schedule.MaxTransferRate != null) && (schedule.MaxTransferRate > 0))
-                scheduleRequest.MaxTransferRate = schedule.MaxTransferRate / 1024;
+                scheduleRequest.MaxTransferRate = schedule.MaxTransferRate / ZapiExtensions.KB;
 
             _controller.Invoke<SnapmirrorSetScheduleResult>(scheduleRequest);
        }
@@ -137,8 +137,7 @@ namespace ValriVik.ClusterResource.Zapi
             if (status == null)
                 return null;
             // Matches location2 as either end, so the order of the two arguments does not matter.
-            var result = status.Where(s => s.DestinationLocation == location2 || s.SourceLocation == location2).FirstOrDefault();
-            return result;
+            return status.Where(s => s.DestinationLocation == location2 || s.SourceLocation == location2).FirstOrDefault();
         }
     }
 }

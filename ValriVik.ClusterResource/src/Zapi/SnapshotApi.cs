@@ -25,7 +25,7 @@ namespace ValriVik.ClusterResource.Zapi
             };
 
             // The result is not used; a failure surfaces only as an exception from Invoke.
-            var result = _controller.Invoke<SnapshotSetReserveResult>(request);
+            _controller.Invoke<SnapshotSetReserveResult>(request);
         }
     }
 }

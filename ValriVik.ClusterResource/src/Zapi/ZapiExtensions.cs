@@ -95,7 +95,7 @@ namespace ValriVik.ClusterResource.Zapi
 
             // Everything under 2 MB prints in kilobytes, including values under 1 KB, e.g. 512
             // bytes gives "0.5KB".
-            return ((double)sizeInBytes / (double)KB).ToString("0.0KB");
+            return (sizeInBytes / KB).ToString("0.0KB");
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace ValriVik.ClusterResource.Zapi
             switch (unit[0])
             {
                 case 'K':
-                    size *= 1024;
+                    size *= KB;
                     break;
                 case 'M':
                     size *= MB;
