@@ -13,17 +13,17 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
         /// </summary>
         protected override void OnShow()
         {
-            ((SiteRecoveryManagerSnapIn)this.SnapIn).ReSelect += new Action<ScopeNode>(this.SiteListView_ReSelect);
+            ((SiteRecoveryManagerSnapIn)this.SnapIn).ReSelect += new Action<ScopeNode>(this.SnapIn_ReSelect);
             base.OnShow();
         }
         
 
         protected override void OnHide()
         {
-            ((SiteRecoveryManagerSnapIn)this.SnapIn).ReSelect -= new Action<ScopeNode>(this.SiteListView_ReSelect);
+            ((SiteRecoveryManagerSnapIn)this.SnapIn).ReSelect -= new Action<ScopeNode>(this.SnapIn_ReSelect);
         }
 
-        private void SiteListView_ReSelect(ScopeNode node)
+        private void SnapIn_ReSelect(ScopeNode node)
         {
             base.SelectScopeNode(node);
         }

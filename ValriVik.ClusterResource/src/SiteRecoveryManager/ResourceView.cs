@@ -91,7 +91,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
 
         protected override void OnShow()
         {
-            ((SiteRecoveryManagerSnapIn)this.SnapIn).ReSelect += new Action<ScopeNode>(this.SiteListView_ReSelect);
+            this.SnapIn.ReSelect += new Action<ScopeNode>(this.SnapIn_ReSelect);
             base.OnShow();
         }
 
@@ -101,10 +101,10 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
         /// </summary>
         protected override void OnHide()
         {
-            ((SiteRecoveryManagerSnapIn)this.SnapIn).ReSelect -= new Action<ScopeNode>(this.SiteListView_ReSelect);
+            this.SnapIn.ReSelect -= new Action<ScopeNode>(this.SnapIn_ReSelect);
         }
 
-        private void SiteListView_ReSelect(ScopeNode node)
+        private void SnapIn_ReSelect(ScopeNode node)
         {
             base.SelectScopeNode(node);
         }

@@ -179,8 +179,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
                 parms.Text = "Are you sure you want to delete controller " + node.DisplayName + "?";
                 parms.Buttons = MessageBoxButtons.YesNo;
                 parms.Icon = MessageBoxIcon.Asterisk;
-                var status1 = this.SnapIn.Console.ShowDialog(parms);
-                if (status1 != DialogResult.Yes) { return; }
+                if (this.SnapIn.Console.ShowDialog(parms) != DialogResult.Yes) { return; }
 
                 DeleteNode(node);
             }
@@ -208,7 +207,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
         {
             if (SelectedNodes.Count == 0) { throw new Exception("there should be at least one selection"); }
 
-            propertyPageCollection.Add(new ControllerPropertyPage(((Node)this.ScopeNode).DisplayName));
+            propertyPageCollection.Add(new ControllerPropertyPage(this.ScopeNode.DisplayName));
 
             base.OnAddPropertyPages(propertyPageCollection);
         }
@@ -244,7 +243,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
             OcsrConfig config = ((SiteRecoveryManagerSnapIn)SnapIn).GetConfig();
             if (config == null) { return; }
 
-            var thisSite = config.GetSite(((Node)this.ScopeNode).DisplayName);
+            var thisSite = config.GetSite(this.ScopeNode.DisplayName);
             // The site no longer exists in the configuration, so its scope node is removed from
             // the tree and nothing is listed.
             if (thisSite == null)
@@ -321,11 +320,11 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
                 return;
             }
 
-            Controller contoller = null;
+            Controller controller = null;
             try
             {
-                contoller = config.CreateController(newName);
-                config.MoveControllerToSite(contoller.Name, ((Node)this.ScopeNode).DisplayName);
+                controller = config.CreateController(newName);
+                config.MoveControllerToSite(controller.Name, this.ScopeNode.DisplayName);
             }
             catch (System.ApplicationException appEx)
             {
@@ -336,7 +335,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
 
             // The pending Create action plus a selection request makes OnSelectionChanged open the
             // property sheet for the new controller.
-            ControllerNode newNode = AddController(contoller.Name, ((Node)this.ScopeNode).DisplayName);
+            ControllerNode newNode = AddController(controller.Name, this.ScopeNode.DisplayName);
             newNode.CurrentAction = ControllerNodeAction.Create;
             newNode.SendSelectionRequest(true);
         }

@@ -70,13 +70,13 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
                 {
                     return null;
                 }
-                var configFolder = key.GetValue("InstallLocation", null) as string;
-                if (String.IsNullOrEmpty(configFolder))
+                var installFolder = key.GetValue("InstallLocation", null) as string;
+                if (String.IsNullOrEmpty(installFolder))
                 {
                     return icon;
                 }
                 // The icon file is looked up as app.ico directly inside the install folder.
-                var iconPath = Path.Combine(configFolder, "app.ico");
+                var iconPath = Path.Combine(installFolder, "app.ico");
                 icon = Icon.ExtractAssociatedIcon(iconPath);
             }
             catch

@@ -7,7 +7,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager
         public const uint TVM_SETITEMA = 0x110D;
         public const uint TVM_SETITEM = 0x110D;
         public const uint TVM_SETITEMW = 0x113F;
-        public const uint WM_LBUTTONDBLCLCK = 0x203;
+        public const uint WM_LBUTTONDBLCLK = 0x203;
         public const uint TVIF_STATE = 0x8;
         public const uint TVIS_STATEIMAGEMASK = 0xF000;
 

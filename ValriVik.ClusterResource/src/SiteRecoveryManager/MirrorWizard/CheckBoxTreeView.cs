@@ -36,7 +36,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
         protected override void WndProc(ref Message m)
         {
             // A double click toggles the check box natively, past OnBeforeCheck.
-            if (m.Msg != (int)TreeViewInterop.WM_LBUTTONDBLCLCK)
+            if (m.Msg != (int)TreeViewInterop.WM_LBUTTONDBLCLK)
             {
                 base.WndProc(ref m);
             }
