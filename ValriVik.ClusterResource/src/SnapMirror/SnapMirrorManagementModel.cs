@@ -386,7 +386,7 @@ namespace ValriVik.ClusterResource.SnapMirror
             foreach (var node in cluster.GetNodeNames())
             {
                 // Sends this resource-type control code to each node in turn.
-                cluster.InvokeResourceTypeControlCode("SnapMirror Resource", node, 0x02200004u, null, null);
+                cluster.InvokeResourceTypeControlCode("SnapMirror Resource", node, SnapMirrorResourceType.CLUSCTL_RESOURCE_TYPE_SNAPMIRROR_VDS_RESCAN, null, null);
             }           
         }
 

@@ -46,9 +46,9 @@ namespace ValriVik.ClusterResource.SnapMirror
                     return VolumeStatus.VolumeNotFound;
                 }
 
-                var v = result.Volumes[0];
+                var volume = result.Volumes[0];
 
-                if (v.State != "online")
+                if (volume.State != "online")
                 {
                     StatusMessage = string.Format("Volume {0} is not online", LocalPath.VolumePath);
                     return VolumeStatus.VolumeNotOnline;
@@ -56,19 +56,19 @@ namespace ValriVik.ClusterResource.SnapMirror
 
                 // The snapmirrored check comes before read-only because a mirror target also shows
                 // as read-only, and the more specific status must win.
-                if (v.RaidStatus.Contains("snapmirrored"))
+                if (volume.RaidStatus.Contains("snapmirrored"))
                 {
                     StatusMessage = string.Format("Volume {0} is an active snapmirror target", LocalPath.VolumePath);
                     return VolumeStatus.VolumeOnlineSnapMirrored;
                 }
 
-                if (v.RaidStatus.Contains("read-only"))
+                if (volume.RaidStatus.Contains("read-only"))
                 {
                     StatusMessage = string.Format("Volume {0} is read-only", LocalPath.VolumePath);
                     return VolumeStatus.VolumeOnlineReadOnly;
                 }
 
-                StatusMessage = StatusMessage = string.Format("Volume {0} is online and writable", LocalPath.VolumePath);
+                StatusMessage = string.Format("Volume {0} is online and writable", LocalPath.VolumePath);
                 return VolumeStatus.VolumeOnlineWritable;
             }
             catch (NaConnectionException e)
@@ -330,13 +330,13 @@ namespace ValriVik.ClusterResource.SnapMirror
                 if (Schedule.ScheduleType == SnapMirrorScheduleType.SemiSync ||
                     Schedule.ScheduleType == SnapMirrorScheduleType.Sync)
                 {
-                    var request2 = new SnapmirrorDeleteSyncSchedule { DestinationLocation = LocalPath.FullPath };
-                    LocalController.Invoke<SnapmirrorDeleteSyncScheduleResult>(request2);
+                    var deleteSchedule = new SnapmirrorDeleteSyncSchedule { DestinationLocation = LocalPath.FullPath };
+                    LocalController.Invoke<SnapmirrorDeleteSyncScheduleResult>(deleteSchedule);
                 }
                 else
                 {
-                    var request2 = new SnapmirrorDeleteSchedule { DestinationLocation = LocalPath.FullPath };
-                    LocalController.Invoke<SnapmirrorDeleteScheduleResult>(request2);
+                    var deleteSchedule = new SnapmirrorDeleteSchedule { DestinationLocation = LocalPath.FullPath };
+                    LocalController.Invoke<SnapmirrorDeleteScheduleResult>(deleteSchedule);
                 }
                 
             }

@@ -104,8 +104,7 @@ namespace ValriVik.ClusterResource.SnapMirror
                 throw new System.ApplicationException("Controller " + path.Controller + " is not configured");
             }
 
-            var controller = _controllerFactory.CreateController(controllerConfig);
-            return controller;
+            return _controllerFactory.CreateController(controllerConfig);
         }
     }
 }

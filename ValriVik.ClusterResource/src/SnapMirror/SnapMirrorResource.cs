@@ -51,7 +51,7 @@ namespace ValriVik.ClusterResource.SnapMirror
             {
                 string minutes = PropertyValue(SnapMirrorResourceType.RpoKey);
                 int rpo;
-                if (Int32.TryParse(minutes, out rpo) != false)
+                if (Int32.TryParse(minutes, out rpo))
                     return rpo;
                 else
                     return Int32.MaxValue;
@@ -123,7 +123,7 @@ namespace ValriVik.ClusterResource.SnapMirror
 
             // Terminate can arrive during the slow pre-break update; stop before the break so the
             // mirror is left unchanged.
-            if (Terminating == true)
+            if (Terminating)
                 return ResourceState.Failed;
 
             try

@@ -34,7 +34,7 @@ namespace ValriVik.ClusterResource.SnapMirror
             }          
 
             // With no stored RPOMinutes the slider starts at ONE_DAY, which shows "Always".
-            int currentRPO = 1440;
+            int currentRPO = ONE_DAY;
             if (Properties.ContainsKey("RPOMinutes"))
             {
                 string minString = Properties["RPOMinutes"].Value;

@@ -163,8 +163,7 @@ namespace ValriVik.ClusterResource.SnapMirror
                     return;
                 }
 
-                var schedule = _interpreter.FromString(value);
-                Value = schedule;
+                Value = _interpreter.FromString(value);
             }
         }
 
@@ -214,12 +213,12 @@ namespace ValriVik.ClusterResource.SnapMirror
                 var valueStr = value.ToString();
                 ScheduleItem item = null;
 
-                foreach (ScheduleItem item2 in ScheduleChooser.Items)
+                foreach (ScheduleItem candidate in ScheduleChooser.Items)
                 {
-                    if (item2.ScheduleString == null || valueStr.StartsWith(item2.ScheduleString))
+                    if (candidate.ScheduleString == null || valueStr.StartsWith(candidate.ScheduleString))
                     {
-                        ScheduleChooser.SelectedItem = item2;
-                        item = item2;
+                        ScheduleChooser.SelectedItem = candidate;
+                        item = candidate;
                         break;
                     }
                 }
