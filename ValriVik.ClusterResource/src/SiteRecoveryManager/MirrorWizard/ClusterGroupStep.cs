@@ -51,10 +51,10 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
         {
             // A new model is created each time Next is pressed here, so choices made in later
             // steps are discarded when the user comes back to this step.
-            var mgt = new SnapMirrorManagementModel();
-            mgt.ClusterGroup = AppGroupBox.Text;
+            var model = new SnapMirrorManagementModel();
+            model.ClusterGroup = AppGroupBox.Text;
 
-            ((ReplicationSourceStep)NextStep).Model = mgt;
+            ((ReplicationSourceStep)NextStep).Model = model;
             return NextStep;
         }
 

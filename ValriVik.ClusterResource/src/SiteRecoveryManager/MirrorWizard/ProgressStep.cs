@@ -110,8 +110,7 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
                 {
                     StatusLabel.Text = "Running";
                     StatusLabel.ForeColor = System.Drawing.Color.Black;
-                    var f = new Font(StatusLabel.Font, FontStyle.Bold);
-                    StatusLabel.Font = f;
+                    StatusLabel.Font = new Font(StatusLabel.Font, FontStyle.Bold);
                 }
                 if (state != null)
                 {

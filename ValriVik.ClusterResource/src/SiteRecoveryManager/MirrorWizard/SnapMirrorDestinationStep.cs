@@ -48,11 +48,11 @@ namespace ValriVik.ClusterResource.SiteRecoveryManager.MirrorWizard
 
                 // Only controllers from sites other than the source controller's site are offered,
                 // so the mirror always crosses sites.
-                Site mySite = Model.Config.GetSiteForController(Model.LocalPath.Controller);
+                Site localSite = Model.Config.GetSiteForController(Model.LocalPath.Controller);
 
                 foreach (var site in Model.Config.Sites)
                 {
-                    if (site != mySite)
+                    if (site != localSite)
                     {
                         ControllerCombo.Items.AddRange(site.Controllers.ToArray());
                     }
