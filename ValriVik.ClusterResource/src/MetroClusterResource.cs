@@ -279,8 +279,7 @@ namespace ValriVik.ClusterResource
             {
                 IscsiServiceStatusResult result = primaryController.Invoke(new IscsiServiceStatus());
                 // Unknown availability counts as not onlining.
-                bool isOnlining = !(result.IsAvailable ?? true);
-                return isOnlining;
+                return !(result.IsAvailable ?? true);
             }
             catch (Exception ex)
             {

@@ -111,9 +111,8 @@ namespace ValriVik.ClusterResource
         private void ValidateHostname(object sender, CancelEventArgs e)
         {
             var hostBox = (TextBox) sender;
-            string hostBoxValue = hostBox.Text;
 
-            UriHostNameType type = Uri.CheckHostName(hostBoxValue);
+            UriHostNameType type = Uri.CheckHostName(hostBox.Text);
             // Empty or malformed text gives Unknown; only DNS names and IPv4 or IPv6 addresses
             // pass.
             if (type == UriHostNameType.Unknown || type == UriHostNameType.Basic)

@@ -36,7 +36,7 @@ namespace ValriVik.ClusterResource.MetroCluster {
 				throw new ApplicationException("Controller \"" + primaryControllerConfig.Partner + "\" not defined.");
 			}
 
-			var model = new MetroClusterModel {
+			return new MetroClusterModel {
 				PrimaryController = this._controllerFactory.CreateController(primaryControllerConfig),
 				PrimaryControllerName = primaryControllerConfig.Name,
 				ClusterUpTimestamp = primaryControllerConfig.ClusterUpTimestamp,
@@ -46,7 +46,6 @@ namespace ValriVik.ClusterResource.MetroCluster {
 				ConfigLoader = _configLoader,
 				MetroClusterRpoMinutes = config.MetroClusterRpoMinutes,
 			};
-			return model;
 		}
 
 	}

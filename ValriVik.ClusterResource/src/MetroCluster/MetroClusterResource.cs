@@ -143,7 +143,7 @@ namespace ValriVik.ClusterResource.MetroCluster
 			}
 
 			// Off by default.
-			if (RestartFailedCsvs == true)
+			if (RestartFailedCsvs)
 				_model.RestartFailedCsvs();
 
             
