@@ -2,7 +2,6 @@ using System;
 using NetApp.Ontapi;
 using NetApp.Ontapi.Filer;
 using System.Threading;
-using Api.Ontapi;
 using ValriVik.ClusterResource.Config;
 
 namespace ValriVik.ClusterResource

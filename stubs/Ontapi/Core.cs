@@ -244,4 +244,3 @@ namespace NetApp.Ontapi.Filer.Nfs { public static class NfsNamespaceAnchor { } }
 namespace NetApp.Ontapi.Filer.Vfiler { public static class VfilerNamespaceAnchor { } }
 namespace NetApp.Ontapi.Filer.Vol { public static class VolNamespaceAnchor { } }
 namespace NetApp.Ontapi.Security { public static class SecurityNamespaceAnchor { } }
-namespace Api.Ontapi { public static class ApiOntapiNamespaceAnchor { } }
