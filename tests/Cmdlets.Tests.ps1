@@ -218,8 +218,9 @@ Test 'Set-MetroClusterResource stores what Get-MetroClusterResource shows' {
 }
 
 Test 'Test-MetroClusterResource reports the problems of each controller' {
-    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Passw0rd!') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential limited 'Passw0rd!') -SecondaryRequireSSL:$false
-    $result = Get-MetroClusterResource 'MetroCluster Resource 1' | Test-MetroClusterResource
+    Set-MetroClusterResource 'MetroCluster Resource 1' -PrimaryHostname 127.0.0.2 -PrimaryCredential (New-Credential ocsr 'Passw0rd!') -PrimaryRequireSSL -SecondaryHostname 127.0.0.3 -SecondaryCredential (New-Credential limited 'Passw0rd!')
+    Assert (-not (Get-MetroClusterResource 'MetroCluster Resource 1').SecondaryRequireSSL) 'an unset SSL flag not shown as false'
+    $result = Test-MetroClusterResource 'MetroCluster Resource 1'
     Assert (-not $result -and -not $result.Successful -and -not $result.PrimaryControllerErrors) "primary: $($result.PrimaryControllerErrors)"
     Assert ($result.SecondaryControllerErrors -match 'lacks the capabilities') "secondary: $($result.SecondaryControllerErrors)"
     $noUser = Get-MetroClusterResource 'MetroCluster Resource 1'

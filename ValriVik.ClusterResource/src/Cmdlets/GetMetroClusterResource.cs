@@ -108,8 +108,15 @@ namespace ValriVik.ClusterResource.Cmdlets
         private string getStringProperty(MSCluster_Resource res, string propertyKey)
         {
             // The cast assumes every private property is stored as a string; a different type
-            // throws InvalidCastException.
-            return (string)res.GetPrivateProperty(propertyKey);
+            // throws InvalidCastException. A property the resource does not hold reads as null.
+            try
+            {
+                return (string)res.GetPrivateProperty(propertyKey);
+            }
+            catch (ManagementException)
+            {
+                return null;
+            }
         }
     }
 
